@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class Rioter : MonoBehaviour {
+	private void Start() {
+		GameController.registerCrisis(this);
+	}
+
+	private void OnDestroy() {
+		GameController.unregisterCrisis(this);
+	}
+}
