@@ -8,14 +8,22 @@ public class BottomWeaponPanel : MonoBehaviour
     public Button buttonTap,buttonDrone,buttonMinigun,buttonNuke;
     public Sprite spriteOff, spriteOn;
     public float pressOffset = 8;
+    int selectedType;
 
     void Start()
     {
         updateDisplay();
     }
 
+    /// <summary>
+    /// The button of the last tapped type (0 tap, 1 drone, 2 minigun, 3 nuke) is shown on.
+    /// </summary>
     public void updateDisplay()
     {
+        updateButton(buttonTap, selectedType == 0);
+        updateButton(buttonDrone, selectedType == 1);
+        updateButton(buttonMinigun, selectedType == 2);
+        updateButton(buttonNuke, selectedType == 3);
     }
 
     /// <summary>
@@ -30,6 +38,7 @@ public class BottomWeaponPanel : MonoBehaviour
 
     public void tapButton(int type)
     {
+        selectedType = type;
         updateDisplay();
     }
 }

@@ -72,7 +72,7 @@ public class CameraController : MonoBehaviour
 		}
 
 
-		if (MainData.controlType == MainData.ControlType.TouchMove) {
+		if (MainData.controlType == MainData.ControlType.AxisBased) {
 			RaycastHit hit;
 			Quaternion touchRotation = Quaternion.identity;
 			if (Physics.Raycast (GetComponent<Camera> ().ScreenPointToRay (p.pressPosition), out hit, 9999f, 1 << LayerMask.NameToLayer ("Touch"))) {
@@ -165,7 +165,7 @@ public class CameraController : MonoBehaviour
 			return;
 		}
 		Quaternion lastRotate = transform.rotation;
-		if (MainData.controlType == MainData.ControlType.TouchMove) {
+		if (MainData.controlType == MainData.ControlType.AxisBased) {
 		
 			if (touchList.Count == 1) {
 				PointerEventData p = touchList [0];

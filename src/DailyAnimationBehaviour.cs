@@ -34,7 +34,7 @@ public class DailyAnimationBehaviour : AdditionalAI
 	/// <summary>
 	/// The coroutine runs on this component, not the ball, so deactivating this object stops it.
 	/// </summary>
-	public virtual Coroutine decideAction (CountryBall ball)
+	public override Coroutine doAction (CountryBall ball)
 	{
 		return StartCoroutine (doWork (ball));
 	}

@@ -422,7 +422,7 @@ public class GameController : MonoBehaviour {
 				RepulsiveObject repel = temp.AddComponent<RepulsiveObject> ();
 				repel.data = currentCrisis;
 				repel.relative = currentCrisis.source;
-			} else if (currentCrisis.crisisType == CrisisData.CrisisType.Object) {
+			} else if (currentCrisis.crisisType == CrisisData.CrisisType.CountryAction) {
 				// With no ball given, an Object crisis picks a random innocent country; if none is
 				// left it spawns nothing, though the tutorial check below still runs.
 				if (ball == null) {

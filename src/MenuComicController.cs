@@ -109,7 +109,7 @@ public class MenuComicController : MonoBehaviour
                 string key;
                 // The default game-over entry stands for the opening and is unlocked under the key
                 // "opening"; the others use the enum name.
-                if(each.gameover == MainData.GameOverType.Defult)
+                if(each.gameover == MainData.GameOverType.Unknown)
                 {
                     key = "opening";
                 }
@@ -122,7 +122,7 @@ public class MenuComicController : MonoBehaviour
                     button.onClick.AddListener(
                         () =>
                         {
-                            if (each.gameover == MainData.GameOverType.Defult)
+                            if (each.gameover == MainData.GameOverType.Unknown)
                             {
                                 MainData.gameoverPreview = true;
                                 // The loaded scene calls this when the preview ends, to restore

@@ -1,0 +1,153 @@
+// The console start: does the engine's part (scenes, frames, input as typed commands) and no more.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Object = UnityEngine.Object;
+using Random = UnityEngine.Random;
+
+public static class Program {
+    public const float frameTime = 1f / 30f;
+
+    public static int Main(string[] args) {
+        string prefs = "prefs.txt";
+        for (int i = 0; i + 1 < args.Length; i++) {
+            if (args[i] == "--prefs") prefs = args[i + 1];
+        }
+        start(prefs);
+        string line;
+        while ((line = Console.ReadLine()) != null) {
+            if (!run(line, Console.Out)) break;
+        }
+        PlayerPrefs.Save();
+        return 0;
+    }
+
+    /// <summary>Fresh engine, saved data from the prefs file, the first scene loaded and one frame run.</summary>
+    public static void start(string prefsPath, int seed = 0) {
+        Engine.Reset();
+        PlayerPrefs.filePath = prefsPath;
+        Random.InitState(seed);
+        Scenes.register();
+        SceneManager.LoadScene(0);
+        Engine.Frame(frameTime);
+    }
+
+    /// <summary>Runs one typed command; false on quit.</summary>
+    public static bool run(string line, TextWriter output) {
+        string[] w = line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
+        if (w.Length == 0) return true;
+        try {
+            switch (w[0]) {
+            case "quit":
+                return false;
+            case "scene":
+                SceneManager.LoadScene(w[1]);
+                Engine.Frame(frameTime);
+                break;
+            case "wait":
+                Engine.Run(float.Parse(w[1]));
+                break;
+            case "key":
+                Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), w[1], true));
+                Engine.Frame(frameTime);
+                break;
+            case "click":
+                click(w[1], output);
+                break;
+            case "tap":
+                tap(new Vector2(float.Parse(w[1]), float.Parse(w[2])), 0f);
+                break;
+            case "hold":
+                tap(new Vector2(float.Parse(w[1]), float.Parse(w[2])), float.Parse(w[3]));
+                break;
+            case "drag":
+                drag(new Vector2(float.Parse(w[1]), float.Parse(w[2])), new Vector2(float.Parse(w[3]), float.Parse(w[4])));
+                break;
+            case "status":
+                status(output);
+                break;
+            default:
+                output.WriteLine("unknown command: " + w[0]);
+                break;
+            }
+        } catch (Exception e) when (e is IndexOutOfRangeException || e is FormatException || e is ArgumentException) {
+            output.WriteLine("bad command: " + line);
+        }
+        return true;
+    }
+
+    static void click(string name, TextWriter output) {
+        GameObject target = Object.FindObjectsOfType<Transform>().Select(t => t.gameObject)
+            .FirstOrDefault(g => g.name == name && g.activeInHierarchy);
+        var data = new PointerEventData { position = Vector2.zero, pressPosition = Vector2.zero };
+        Input.SetMouseButton(0, true);
+        if (target == null || !PointerEvents.Send(target, EventTriggerType.PointerClick, data)) {
+            output.WriteLine("nothing to click: " + name);
+        }
+        Engine.Frame(frameTime);
+        Input.SetMouseButton(0, false);
+        Engine.Frame(frameTime);
+    }
+
+    /// <summary>The game's drag area: the EventTrigger that a scene names "DragArea", else the whole screen.</summary>
+    static GameObject dragArea() {
+        var area = GameObject.Find("DragArea");
+        return area;
+    }
+
+    static void tap(Vector2 position, float seconds) {
+        var data = new PointerEventData { position = position, pressPosition = position };
+        Input.mousePosition = position;
+        Input.touchCount = 1;
+        Input.SetMouseButton(0, true);
+        PointerEvents.Send(dragArea(), EventTriggerType.PointerDown, data);
+        Engine.Frame(frameTime);
+        Engine.Run(seconds);
+        Input.touchCount = 0;
+        Input.SetMouseButton(0, false);
+        PointerEvents.Send(dragArea(), EventTriggerType.PointerUp, data);
+        PointerEvents.Send(dragArea(), EventTriggerType.PointerClick, data);
+        Engine.Frame(frameTime);
+    }
+
+    static void drag(Vector2 from, Vector2 to) {
+        const int steps = 10;
+        var data = new PointerEventData { position = from, pressPosition = from };
+        Input.touchCount = 1;
+        Input.SetMouseButton(0, true);
+        Input.mousePosition = from;
+        PointerEvents.Send(dragArea(), EventTriggerType.PointerDown, data);
+        Engine.Frame(frameTime);
+        data.dragging = true;
+        PointerEvents.Send(dragArea(), EventTriggerType.BeginDrag, data);
+        for (int i = 1; i <= steps; i++) {
+            Vector2 next = Vector2.Lerp(from, to, i / (float)steps);
+            data.delta = next - data.position;
+            data.position = next;
+            Input.mousePosition = next;
+            PointerEvents.Send(dragArea(), EventTriggerType.Drag, data);
+            Engine.Frame(frameTime);
+        }
+        Input.touchCount = 0;
+        Input.SetMouseButton(0, false);
+        PointerEvents.Send(dragArea(), EventTriggerType.EndDrag, data);
+        PointerEvents.Send(dragArea(), EventTriggerType.PointerUp, data);
+        data.dragging = false;
+        Engine.Frame(frameTime);
+    }
+
+    static void status(TextWriter o) {
+        o.WriteLine("scene: " + SceneManager.GetActiveScene().name);
+        if (MainData.weaponSelectedList != null) {
+            o.WriteLine("coins: " + MainData.coins);
+            o.WriteLine("avatar: " + (MainData.avatarCountry ? MainData.avatarCountry.name : "none"));
+            o.WriteLine("weapons: " + string.Join(", ", MainData.weaponSelectedList.Select(w => w ? w.name : "none")));
+            o.WriteLine("unlocked: " + string.Join(", ", MainData.countryUnlockedList.Select(c => c.name)));
+        }
+    }
+}
