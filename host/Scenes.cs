@@ -12,11 +12,6 @@ public static partial class Scenes {
         Engine.RegisterScene("gameover", buildGameOver);
     }
 
-    static void buildOpening() { }
-    static void buildMenu() { }
-    static void buildMain() { }
-    static void buildGameOver() { }
-
     /// <summary>A new object under parent (or at the root), with components of the given types added in order.</summary>
     public static GameObject make(string name, Transform parent = null, params Type[] components) {
         var g = new GameObject(name);

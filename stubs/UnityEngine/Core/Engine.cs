@@ -37,6 +37,7 @@ namespace UnityEngine {
             Resources.cache.Clear();
             activeScene = ""; loadingScene = null; initialised = false; fixedTime = 0; onUpdate = null;
             Time.Reset(); Input.Reset(); PlayerPrefs.Reset(); Application.Reset();
+            DG.Tweening.DOTween.KillAll();
         }
         public static void RegisterScene(string name, Action build) => scenes.Add((name, build));
         public static void RegisterPrefab(string path, Object asset) => prefabs[path] = asset;
@@ -44,7 +45,9 @@ namespace UnityEngine {
         public static GameObject CreatePrefab(string name) => new GameObject(name) { asset = true };
 
         public static void Frame(float dt = 1f / 30f) {
-            inFrame = true;
+            try { inFrame = true; Tick(dt); } finally { inFrame = false; }
+        }
+        static void Tick(float dt) {
             Time.Advance(dt);
             Input.Begin();
             while (startQueue.Count > 0) {
@@ -72,7 +75,6 @@ namespace UnityEngine {
             }
             ApplyLoads();
             Input.End();
-            inFrame = false;
         }
         public static void Run(float seconds, float dt = 1f / 30f) {
             for (int n = (int)Math.Ceiling(seconds / dt - 1e-4); n > 0; n--) Frame(dt);
@@ -98,6 +100,7 @@ namespace UnityEngine {
         internal static void RefreshOne(MonoBehaviour m) {
             if (m.destroyed) return;
             bool live = m.gameObject.Live;
+            if (!live) StopCoroutines(m, c => true); // a deactivated object's coroutines end, even a disabled behaviour's
             if (live && !m.awoken) {
                 m.awoken = true;
                 Call(m, Method(m.GetType(), "Awake"));
@@ -109,7 +112,6 @@ namespace UnityEngine {
                 Call(m, Method(m.GetType(), "OnEnable"));
             } else if ((!live || !m._enabled) && m.on) {
                 m.on = false;
-                if (!live) StopCoroutines(m, c => true);
                 Call(m, Method(m.GetType(), "OnDisable"));
             }
         }
@@ -128,7 +130,7 @@ namespace UnityEngine {
         internal static object Call(object target, MethodInfo mi, object arg = null) {
             if (mi == null) return null;
             try { return mi.Invoke(target, mi.GetParameters().Length == 1 ? new[] { arg } : null); }
-            catch (TargetInvocationException e) { Report(e.InnerException); return null; }
+            catch (Exception e) { Report(e is TargetInvocationException t ? t.InnerException : e); return null; }
         }
         static void Report(Exception e) {
             errors.Add(e);
@@ -224,6 +226,10 @@ namespace UnityEngine {
         internal static Scene ActiveScene => new Scene { name = activeScene, buildIndex = SceneIndex(activeScene) };
         // [RuntimeInitializeOnLoadMethod] in loaded assemblies that use the stand-in; after the first scene's Awake/OnEnable.
         static void RunInitialisers() {
+            // The player loads every script assembly: the ones the loaded ones reference are loaded here too.
+            var loaded = AppDomain.CurrentDomain.GetAssemblies();
+            foreach (var name in loaded.SelectMany(a => a.GetReferencedAssemblies()).ToArray())
+                if (!loaded.Any(a => a.GetName().Name == name.Name)) try { Assembly.Load(name); } catch (IOException) { }
             foreach (var a in AppDomain.CurrentDomain.GetAssemblies().Where(a => a.GetReferencedAssemblies().Any(r => r.Name == "Stubs"))) {
                 Type[] types;
                 try { types = a.GetTypes(); } catch (ReflectionTypeLoadException e) { types = e.Types.Where(t => t != null).ToArray(); }

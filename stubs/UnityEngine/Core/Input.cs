@@ -12,6 +12,7 @@ namespace UnityEngine {
             nextDown = new HashSet<KeyCode>(), nextUp = new HashSet<KeyCode>(), nextOnce = new HashSet<KeyCode>();
 
         public static int touchCount { get; set; }
+        public static Vector3 mousePosition { get; set; }
         public static bool GetKey(KeyCode key) => held.Contains(key);
         public static bool GetKeyDown(KeyCode key) => down.Contains(key);
         public static bool GetMouseButtonDown(int button) => down.Contains(KeyCode.Mouse0 + button);
@@ -20,6 +21,7 @@ namespace UnityEngine {
         public static void PressKey(KeyCode key) { nextDown.Add(key); nextOnce.Add(key); }
         // Host side: hold or release a key from the coming frame on.
         public static void SetKey(KeyCode key, bool held) => (held ? nextDown : nextUp).Add(key);
+        public static void SetMouseButton(int button, bool held) => SetKey(KeyCode.Mouse0 + button, held);
 
         internal static void Begin() {
             nextDown.ExceptWith(held);
@@ -37,6 +39,7 @@ namespace UnityEngine {
         internal static void Reset() {
             foreach (var s in new[] { held, down, once, nextDown, nextUp, nextOnce }) s.Clear();
             touchCount = 0;
+            mousePosition = default;
         }
     }
 }

@@ -54,7 +54,7 @@ namespace UnityEngine {
                 }
             }
             if (files.Length == 0 || t == typeof(Object) || t.IsAbstract || typeof(Component).IsAssignableFrom(t)) return null;
-            o = (Object)Serial.Create(t);
+            o = t == typeof(GameObject) ? Engine.CreatePrefab(stem) : (Object)Serial.Create(t);
             o.name = stem;
             if (o is TextAsset a) a.text = File.ReadAllText(files[0]);
             return cache[path + "|" + t] = o;

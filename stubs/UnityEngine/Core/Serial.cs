@@ -49,7 +49,9 @@ namespace UnityEngine {
             if (v is Object || v is string || v.GetType().IsValueType) return map.TryGetValue(v, out var m) ? m : v;
             if (map.TryGetValue(v, out var done)) return done;
             var t = v.GetType();
-            if (v is Delegate d) return d.Target != null && map.TryGetValue(d.Target, out var tg) ? Delegate.CreateDelegate(t, tg, d.Method) : d;
+            if (v is Delegate d) // listeners on objects of the copy now call the copies
+                return Delegate.Combine(d.GetInvocationList().Select(x =>
+                    x.Target != null && map.TryGetValue(x.Target, out var tg) ? Delegate.CreateDelegate(t, tg, x.Method) : x).ToArray());
             if (v is Array a) {
                 var e = t.GetElementType();
                 var n = Array.CreateInstance(e, a.Length);

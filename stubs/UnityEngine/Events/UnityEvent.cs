@@ -1,6 +1,7 @@
 // Stand-in for UnityEngine.Events (Unity engine): UnityEvent/UnityAction with runtime listeners only.
 using System;
 using System.Collections.Generic;
+using System.Runtime.CompilerServices;
 
 namespace UnityEngine.Events {
     public delegate void UnityAction();
@@ -8,9 +9,9 @@ namespace UnityEngine.Events {
 
     [Serializable]
     public abstract class UnityEventBase {
-        // Runtime listeners are not serialised, so Instantiate'd copies start without them, as in Unity.
-        [NonSerialized] List<Delegate> calls;
-        List<Delegate> L => calls ??= new List<Delegate>();
+        // Runtime listeners live outside the object's fields, so Instantiate'd copies start without them, as in Unity.
+        static readonly ConditionalWeakTable<UnityEventBase, List<Delegate>> calls = new ConditionalWeakTable<UnityEventBase, List<Delegate>>();
+        List<Delegate> L => calls.GetOrCreateValue(this);
         protected void Add(Delegate d) => L.Add(d);
         protected void Remove(Delegate d) => L.Remove(d);
         protected Delegate[] Calls => L.ToArray();

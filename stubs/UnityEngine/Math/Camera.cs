@@ -8,7 +8,6 @@ namespace UnityEngine {
         public float fieldOfView = 60, nearClipPlane = 0.3f, farClipPlane = 1000, depth;
         public RenderTexture targetTexture;
         public Rect rect = new Rect(0, 0, 1, 1); // viewport part of the screen, 0..1
-        float? _aspect;
         Matrix4x4? proj;
 
         // First enabled camera tagged MainCamera on an active object.
@@ -23,7 +22,7 @@ namespace UnityEngine {
             get => new Rect(rect.x * Screen.width, rect.y * Screen.height, rect.width * Screen.width, rect.height * Screen.height);
             set => rect = new Rect(value.x / Screen.width, value.y / Screen.height, value.width / Screen.width, value.height / Screen.height);
         }
-        public float aspect { get => _aspect ?? pixelRect.width / pixelRect.height; set => _aspect = value; }
+        public float aspect => pixelRect.width / pixelRect.height;
         public Matrix4x4 projectionMatrix {
             get => proj ?? Matrix4x4.Perspective(fieldOfView, aspect, nearClipPlane, farClipPlane);
             set => proj = value;

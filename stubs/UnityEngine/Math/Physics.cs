@@ -61,23 +61,21 @@ namespace UnityEngine {
         }
     }
 
-    // Moved by its forces on each engine frame; no collisions.
+    // A force acts for one physics step; velocity and gravity move the body each frame; no collisions.
     public class Rigidbody : Component {
         public float mass = 1;
         public bool useGravity = true;
         public Vector3 velocity;
-        Vector3 force;
-        bool hooked;
+        static readonly HashSet<Rigidbody> hooked = new HashSet<Rigidbody>(ReferenceEqualityComparer.Instance); // static: Instantiate copies every field
         public Vector3 position { get => transform.position; set => transform.position = value; }
         public void AddForce(Vector3 f) {
-            force += f;
-            if (!hooked) { hooked = true; Engine.onUpdate += Step; }
+            velocity += f / mass * Time.fixedDeltaTime;
+            if (hooked.Add(this)) Engine.onUpdate += Step;
         }
         void Step() {
-            if (!this) { Engine.onUpdate -= Step; return; }
+            if (!this) { Engine.onUpdate -= Step; hooked.Remove(this); return; }
             if (!gameObject.activeInHierarchy) return;
-            velocity += (force / mass + (useGravity ? new Vector3(0, -9.81f, 0) : Vector3.zero)) * Time.deltaTime;
-            force = Vector3.zero;
+            if (useGravity) velocity.y -= 9.81f * Time.deltaTime;
             position += velocity * Time.deltaTime;
         }
     }

@@ -1,0 +1,22 @@
+// Drives the host as a player would: a fresh start on its own prefs file, then typed commands.
+using System.IO;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+public static class Play {
+    public static string prefsPath;
+
+    /// <summary>Starts the host on a new prefs file (or the given one, kept from an earlier start).</summary>
+    public static void start(string prefs = null, int seed = 0) {
+        prefsPath = prefs ?? Path.Combine(Path.GetTempPath(), "prefs-" + Path.GetRandomFileName());
+        Program.start(prefsPath, seed);
+    }
+
+    /// <summary>Runs the commands and returns what they printed.</summary>
+    public static string run(params string[] commands) {
+        var output = new StringWriter();
+        foreach (var command in commands) Program.run(command, output);
+        return output.ToString();
+    }
+}
