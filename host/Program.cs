@@ -149,5 +149,6 @@ public static class Program {
             o.WriteLine("weapons: " + string.Join(", ", MainData.weaponSelectedList.Select(w => w ? w.name : "none")));
             o.WriteLine("unlocked: " + string.Join(", ", MainData.countryUnlockedList.Select(c => c.name)));
         }
+        Scenes.statusMain(o);
     }
 }
