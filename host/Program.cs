@@ -21,7 +21,7 @@ public static class Program {
         start(prefs);
         string line;
         while ((line = Console.ReadLine()) != null) {
-            if (!run(line, Console.Out)) break;
+            if (!run(line, Console.Out) || Application.quitRequested) break;
         }
         PlayerPrefs.Save();
         return 0;
@@ -65,6 +65,10 @@ public static class Program {
             case "hold":
                 tap(new Vector2(float.Parse(w[1]), float.Parse(w[2])), float.Parse(w[3]));
                 break;
+            case "slide":
+                Object.FindObjectsOfType<Slider>().First(s => s.name == w[1] && s.gameObject.activeInHierarchy).value = float.Parse(w[2]);
+                Engine.Frame(frameTime);
+                break;
             case "drag":
                 drag(new Vector2(float.Parse(w[1]), float.Parse(w[2])), new Vector2(float.Parse(w[3]), float.Parse(w[4])));
                 break;
@@ -75,8 +79,11 @@ public static class Program {
                 output.WriteLine("unknown command: " + w[0]);
                 break;
             }
-        } catch (Exception e) when (e is IndexOutOfRangeException || e is FormatException || e is ArgumentException) {
+        } catch (Exception e) when (e is IndexOutOfRangeException || e is FormatException || e is ArgumentException || e is InvalidOperationException) {
             output.WriteLine("bad command: " + line);
+        } catch (Exception e) {
+            // As Unity logs an exception thrown by a handler and goes on.
+            output.WriteLine("error: " + e.Message);
         }
         return true;
     }
@@ -85,12 +92,13 @@ public static class Program {
         GameObject target = Object.FindObjectsOfType<Transform>().Select(t => t.gameObject)
             .FirstOrDefault(g => g.name == name && g.activeInHierarchy);
         var data = new PointerEventData { position = Vector2.zero, pressPosition = Vector2.zero };
+        // Unity clicks on release: the press has a frame of its own first.
         Input.SetMouseButton(0, true);
+        Engine.Frame(frameTime);
+        Input.SetMouseButton(0, false);
         if (target == null || !PointerEvents.Send(target, EventTriggerType.PointerClick, data)) {
             output.WriteLine("nothing to click: " + name);
         }
-        Engine.Frame(frameTime);
-        Input.SetMouseButton(0, false);
         Engine.Frame(frameTime);
     }
 
@@ -149,6 +157,9 @@ public static class Program {
             o.WriteLine("weapons: " + string.Join(", ", MainData.weaponSelectedList.Select(w => w ? w.name : "none")));
             o.WriteLine("unlocked: " + string.Join(", ", MainData.countryUnlockedList.Select(c => c.name)));
         }
+        Scenes.statusMenu(o);
+        Scenes.statusGameOver(o);
         Scenes.statusMain(o);
+        if (GameController.instance != null) Scenes.statusCrises(o);
     }
 }

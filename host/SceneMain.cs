@@ -284,7 +284,7 @@ public static partial class Scenes {
             Vector3 p = cam.WorldToScreenPoint(c ? c.transform.TransformPoint(c.center) : r.transform.position);
             RaycastHit hit;
             bool seen = Physics.Raycast(cam.ScreenPointToRay(p), out hit, 9999, 1 << 8 | 1 << 9) && hit.collider.GetComponentInParent<RepulsiveObject>() == r;
-            return r.data.name + (seen ? $" at {p.x:0} {p.y:0}" : " (hidden)");
+            return $"{r.data.name} at {p.x:0} {p.y:0}" + (seen ? "" : " (hidden)");
         })));
         if (ui.upperTextBubble.isShowingText()) o.WriteLine("bubble: " + ui.upperTextBubble.text.text);
         if (ui.tutorialPanel.gameObject.activeSelf) o.WriteLine("instruction: " + ui.tutorialPanel.title.text);

@@ -40,9 +40,7 @@ public class Drone:PlayerWeapon{
 		}
 	}
 
-	/// <summary>
-	/// 0 at launch, 1 on arrival.
-	/// </summary>
+	// 0 at launch, 1 on arrival.
 	public float getNormalizedTime(){
 		return Mathf.Clamp01(timer/flightTime);
 	}

@@ -394,6 +394,8 @@ public class GameOverController : MonoBehaviour
 
 	public void onBackButtonTap ()
 	{
+		// Escape during the obesity preview comes here: the preview ends too.
+		MainData.gameoverPreview = false;
 		Application.LoadLevel ("menu");
 	}
 

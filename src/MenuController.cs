@@ -86,6 +86,7 @@ public class MenuController : MonoBehaviour
     {
         MainData.gameoverType = (MainData.GameOverType) gameoverType;
         // A fixed high score so the ending screen has a value to show without a played game.
+        if (TempData.current == null) TempData.startNew();
         TempData.current.scoreRecord = 9999f;
         SceneManager.LoadScene("gameover");
     }

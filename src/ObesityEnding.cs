@@ -19,9 +19,7 @@ public class ObesityEnding : MonoBehaviour
 		StartCoroutine (play (controller));
 	}
 
-	/// <summary>
-	/// Each line waits up to 4 real-time seconds or a tap, as in the other endings, then the results show.
-	/// </summary>
+	// Each line waits up to 4 real-time seconds or a tap, as in the other endings.
 	private IEnumerator play (GameOverController controller)
 	{
 		textBubble.SetActive (false);

@@ -194,7 +194,7 @@ namespace UnityEngine {
                 if (c is Transform t) { t.gameObject.destroyed = true; objects.Remove(t.gameObject); }
                 else if (!g) c.gameObject.components.Remove(c);
             }
-            if (g) g.transform._parent?.children.Remove(g.transform);
+            if (!(g is null)) g.transform._parent?.children.Remove(g.transform); // g tests false by now
         }
 
         // ---- scenes

@@ -72,9 +72,13 @@ namespace UnityEngine.UI {
         }
     }
 
-    // Nothing drags it here, so the content never moves.
-    public class ScrollRect : UIBehaviour {
-        protected virtual void SetContentAnchoredPosition(Vector2 position) { }
+    // A drag moves the content vertically by the pointer's delta (no inertia, no bounds).
+    public class ScrollRect : UIBehaviour, IDragHandler {
+        public RectTransform content;
+        public void OnDrag(PointerEventData e) {
+            if (content) SetContentAnchoredPosition((Vector2)content.localPosition + new Vector2(0, e.delta.y));
+        }
+        protected virtual void SetContentAnchoredPosition(Vector2 p) => content.localPosition = new Vector3(p.x, p.y, content.localPosition.z);
     }
 
     public abstract class LayoutGroup : UIBehaviour { }
