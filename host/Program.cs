@@ -57,7 +57,11 @@ public static class Program {
                 Engine.Frame(frameTime);
                 break;
             case "click":
-                click(w[1], output);
+                click(w[1], w.Length > 2 ? int.Parse(w[2]) : 1, output);
+                break;
+            case "focus":
+                Engine.Broadcast("OnApplicationFocus", w[1] == "on");
+                Engine.Frame(frameTime);
                 break;
             case "tap":
                 tap(new Vector2(float.Parse(w[1]), float.Parse(w[2])), 0f);
@@ -88,9 +92,10 @@ public static class Program {
         return true;
     }
 
-    static void click(string name, TextWriter output) {
+    /// <summary>The nth active object of that name, in hierarchy order (e.g. the second weapon button).</summary>
+    static void click(string name, int nth, TextWriter output) {
         GameObject target = Object.FindObjectsOfType<Transform>().Select(t => t.gameObject)
-            .FirstOrDefault(g => g.name == name && g.activeInHierarchy);
+            .Where(g => g.name == name && g.activeInHierarchy).Skip(nth - 1).FirstOrDefault();
         var data = new PointerEventData { position = Vector2.zero, pressPosition = Vector2.zero };
         // Unity clicks on release: the press has a frame of its own first.
         Input.SetMouseButton(0, true);

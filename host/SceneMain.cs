@@ -38,11 +38,7 @@ public static partial class Scenes {
         AnimationClip clip(string n, float length) => new AnimationClip { name = n, length = length };
         AudioClip snd(string n) => new AudioClip { name = n, length = 1 };
         Material mat(string n) => new Material(Shader.Find(n)) { name = n };
-        Button button(string n, Transform p, UnityAction a) {
-            var b = ui<Button>(n, p);
-            b.onClick.AddListener(a);
-            return b;
-        }
+        void button(string n, Transform p, UnityAction a) => ui<Button>(n, p).onClick.AddListener(a);
         SkinnedMeshRenderer body(Transform p) {
             var r = obj<SkinnedMeshRenderer>("body", p);
             r.sharedMaterials = new[] { mat("flag") };

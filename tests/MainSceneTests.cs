@@ -59,8 +59,7 @@ public class MainSceneTests : IDisposable {
 
     static CountryBall visibleBall() =>
         CountryBall.getInnocentList().Where(seen).OrderBy(b => ((Vector2)screen(b) - centre).magnitude).First();
-    static void clickWeapon(int i) =>
-        PointerEvents.Send(Object.FindObjectsOfType<BottomWeaponButton>()[i].gameObject, EventTriggerType.PointerClick, new PointerEventData());
+    static void clickWeapon(int i) => Play.run($"click WeaponButton(Clone) {i + 1}");
     static string face(CountryBall b) => b.getFlagMaterial().GetTexture("_FaceTex").name;
     static bool avatarPlays(string clip) => gc.gameLibrary.rightBall.GetComponent<Animation>().IsPlaying(clip);
 
@@ -194,8 +193,7 @@ public class MainSceneTests : IDisposable {
         Assert.Equal(t, Time.time);
         Assert.DoesNotContain("paused", Play.run("key Escape", "status"));
         Assert.Equal(1f, Time.timeScale);
-        Engine.Broadcast("OnApplicationFocus", false);
-        Assert.Contains("paused", Play.run("status"));
+        Assert.Contains("paused", Play.run("focus off", "status"));
         Assert.DoesNotContain("paused", Play.run("click Resume", "status"));
     }
 
