@@ -9,16 +9,9 @@ public static partial class Scenes {
 
     static CrisisData[] crises() {
         var cbTemp = Resources.Load<GameObject>("Prefabs/CountryBall"); if (cbTemp && !cbTemp.GetComponent<ShadowObject>()) cbTemp.AddComponent<ShadowObject>(); // TEMP until SceneMain has it
-        var fx = Engine.CreatePrefab("Effect");
-        fx.AddComponent<SelfDestruct>();
+        var fx = asset("Effect", typeof(SelfDestruct));
         var talk = new Texture2D(1, 1);
-        AnimationClip clip(string n, float length) => new AnimationClip { name = n, length = length };
-        AudioClip sound(string n) => new AudioClip { name = n, length = 1 };
-        T asset<T>(string n, params System.Type[] others) where T : Component {
-            var g = Engine.CreatePrefab(n);
-            foreach (var t in others) g.AddComponent(t);
-            return g.AddComponent<T>();
-        }
+        T prefab<T>(string n, params System.Type[] others) where T : Component => asset(n, others).AddComponent<T>();
         // Taps, drones, nukes and missiles find a crisis by a collider on the "Objects" layer.
         void body(Component c, float y, float radius) {
             c.gameObject.layer = LayerMask.NameToLayer("Objects");
@@ -54,15 +47,15 @@ public static partial class Scenes {
             return c;
         }
 
-        var vest = asset<BombVest>("BombVest");
+        var vest = prefab<BombVest>("BombVest");
         vest.messages = new[] { "A bomb vest went off!" };
         vest.explosionVF = fx;
 
-        var nuke = asset<EnemyNuke>("EnemyNuke");
+        var nuke = prefab<EnemyNuke>("EnemyNuke");
         nuke.throwAnimation = clip("throw", 1);
         nuke.explosionSource = fx;
 
-        var zombies = asset<ZombieApocalypse>("ZombieApocalypse", typeof(AudioSource));
+        var zombies = prefab<ZombieApocalypse>("ZombieApocalypse", typeof(AudioSource));
         zombies.zombieLook = new Texture2D(1, 1) { name = "zombie" };
         zombies.transformAnimation = clip("zombie_transform", 1);
         zombies.idleAnimation = clip("zombie_idle", 2);
@@ -73,7 +66,7 @@ public static partial class Scenes {
         zombies.moaningSFX.clip = sound("moan");
         zombies.attackSFX = sound("bite");
 
-        var alien = asset<Alien>("Alien");
+        var alien = prefab<Alien>("Alien");
         body(alien, 6, 4);
         alien.root = make("root", alien.transform).transform;
         alien.root.localPosition = new Vector3(0, 6, 0);
@@ -87,7 +80,7 @@ public static partial class Scenes {
         alien.suckSFX = sound("suck");
         alien.dieSFX = sound("alien_die");
 
-        var reich = asset<FouthReich>("FourthReich", typeof(Animation));
+        var reich = prefab<FouthReich>("FourthReich", typeof(Animation));
         body(reich, 6, 6);
         reich.renderer = reich.gameObject.AddComponent<SkinnedMeshRenderer>();
         reich.renderer.sharedMaterial = new Material(Shader.Find("Flag"));
@@ -99,7 +92,7 @@ public static partial class Scenes {
         reich.groundEffect = fx;
         reich.talkIcon = talk;
 
-        var nwo = asset<NewWorldOrder>("NewWorldOrder", typeof(Animation), typeof(AudioSource), typeof(AudioSource));
+        var nwo = prefab<NewWorldOrder>("NewWorldOrder", typeof(Animation), typeof(AudioSource), typeof(AudioSource));
         body(nwo, 5, 6);
         var t = nwo.transform;
         var mesh = new Mesh { vertices = new Vector3[4], uv = new Vector2[4] };
@@ -119,7 +112,7 @@ public static partial class Scenes {
         nwo.leftLever = make("leftLever", t).transform;
         nwo.rightLever = make("rightLever", t).transform;
         nwo.rocketFire = make("rocketFire", t).transform;
-        nwo.missileSource = asset<TinyMissile>("TinyMissile");
+        nwo.missileSource = prefab<TinyMissile>("TinyMissile");
         nwo.missileSource.hitEffectSource = fx;
         nwo.minigunHitEffect = new[] { fx };
         nwo.dieExplosionSource = fx;
@@ -135,8 +128,8 @@ public static partial class Scenes {
 
         var zombieData = crisis("zombie_apocalypse", Type.Event, zombies.gameObject, 2, 1, 10, 0.1f, 0.02f, "Zombies! Find the infected and put them down.");
         zombies.data = zombieData;
-        var reichData = crisis("fourth_reich", Type.Character, reich.gameObject, 5, 25, 200, 0.2f, 0.02f, "The Fourth Reich rises! Knock it back down.");
-        var nwoData = crisis("new_world_order", Type.Character, nwo.gameObject, 5, 30, 300, 0.2f, 0.02f, "The New World Order is here. Bring it down.");
+        var reichData = crisis("fourth_reich", Type.Character, reich.gameObject, 5, 25, 200, 0.2f, 0.015f, "The Fourth Reich rises! Knock it back down.");
+        var nwoData = crisis("new_world_order", Type.Character, nwo.gameObject, 5, 30, 300, 0.2f, 0.015f, "The New World Order is here. Bring it down.");
         reichData.bigBoss = nwoData.bigBoss = true;
         return new[] {
             crisis("bomb_vest", Type.CountryAction, worn(ObjectData.ObjectType.Decoration, vest, CountryBallBase.Joint.Center), 1, 1, 20, 0.02f, 0.01f, "Someone wears a bomb vest! Tap the bomber before it blows."),

@@ -10,24 +10,14 @@ public static partial class Scenes {
         g.SetActive(false);
         var op = g.AddComponent<Opening>();
         op.animation = g.AddComponent<Animation>();
-        op.animation.clip = new AnimationClip { name = "opening", length = 12 };
+        op.animation.clip = clip("opening", 12);
         op.forceName = make("ball", g.transform);
         g.SetActive(true);
     }
 
     static void buildGameOver() {
-        GameObject root(string n) {
-            var g = new GameObject(n);
-            g.SetActive(false);
-            return g;
-        }
-        Text text(string n, Transform p, string s = "") {
-            var t = make(n, p, typeof(RectTransform), typeof(Text)).GetComponent<Text>();
-            t.text = s;
-            return t;
-        }
         GameObject bubble(string n, Transform p) {
-            var b = make(n, p, typeof(RectTransform));
+            var b = ui(n, p);
             text("Text", b.transform);
             return b;
         }
@@ -59,7 +49,7 @@ public static partial class Scenes {
 
         var noManRoot = root("NoMan");
         var noMan = new GameOverController.GameOverNoMan {
-            root = noManRoot, camera = cam("Camera", noManRoot.transform), fade = make("Fade", noManRoot.transform, typeof(RectTransform), typeof(Image)).GetComponent<Image>(),
+            root = noManRoot, camera = cam("Camera", noManRoot.transform), fade = ui<Image>("Fade", noManRoot.transform),
             textBubble1 = bubble("BubbleA", noManRoot.transform), textBubble2 = bubble("BubbleB", noManRoot.transform), player = player(noManRoot.transform),
             knotMaterial = new Material(Shader.Find("knot")) { name = "knot" },
             speech = new[] { "<a>Hello? Is anybody still out there?", "<b>Only you and me are left.", "<fade>", "<a>I will tie the knot, then." }
@@ -74,9 +64,9 @@ public static partial class Scenes {
         var result = new GameOverController.ResultPanel {
             root = panel, score = text("Score", panel.transform), solved = text("Solved", panel.transform), timer = text("Time", panel.transform),
             coin = text("Coin", panel.transform), extraCoin = text("ExtraCoin", panel.transform, "+{0} bonus, +{1} for the score"),
-            movieButton = make("MovieButton", panel.transform, typeof(RectTransform), typeof(Button)).GetComponent<Button>()
+            movieButton = ui<Button>("MovieButton", panel.transform)
         };
-        var back = make("BackButton", panel.transform, typeof(RectTransform), typeof(Button)).GetComponent<Button>();
+        var back = ui<Button>("BackButton", panel.transform);
 
         var ctrlRoot = root("GameOverController");
         var ctrl = ctrlRoot.AddComponent<GameOverController>();
@@ -88,9 +78,9 @@ public static partial class Scenes {
         ctrl.gameOverObesity = obesity;
         ctrl.resultPanel = result;
         ctrl.soundLibrary = new GameOverController.SoundLibrary {
-            talk = new AudioClip { name = "talk", length = 0.3f }, music = new AudioClip { name = "gameover", length = 60 }
+            talk = sound("talk", 0.3f), music = sound("gameover", 60)
         };
-        foreach (var g in new[] { un, vaultRoot, noManRoot, fat, panel, ctrlRoot }) g.SetActive(true);
+        wake();
     }
 
     // Status lines of the gameover scene: the running ending and its shown line, or the result texts.

@@ -13,32 +13,34 @@ public static partial class Scenes {
     // Further crises (after the rioter) join gameLibrary.crisises here.
     static partial void mainCrises(List<CrisisData> crises);
 
+    /// <summary>The crises' data, as the project's assets hold it: the rioter (also the tutorial's crisis), then the others.</summary>
+    static List<CrisisData> crisisAssets() {
+        var torch = ScriptableObject.CreateInstance<ObjectData>();
+        torch.name = "rioter";
+        torch.objectType = ObjectData.ObjectType.Tool;
+        torch.additions = new[] { new ObjectData.Addition { model = asset("Torch", typeof(Rioter)), joint = CountryBallBase.Joint.HandRight } };
+        var rioter = ScriptableObject.CreateInstance<CrisisData>();
+        rioter.name = "rioter";
+        rioter.icon = new Sprite { name = "rioter" };
+        rioter.crisisType = CrisisData.CrisisType.CountryAction;
+        rioter.source = torch;
+        rioter.messages = new[] { "Riots! Someone is setting the streets on fire.", "A rioter is smashing shop windows." };
+        rioter.instructionData = new TutorialPanel.Data { title = "Rioter: tap him once to calm him down.",
+            images = new[] { new Sprite { name = "rioter1" }, new Sprite { name = "rioter2" } } };
+        var crises = new List<CrisisData> { rioter };
+        mainCrises(crises);
+        return crises;
+    }
+
     static void buildMain() {
-        var roots = new List<GameObject>();
-        GameObject root(string n, params Type[] t) {
-            var g = new GameObject(n);
-            g.SetActive(false);
-            roots.Add(g);
-            foreach (var x in t) g.AddComponent(x);
-            return g;
-        }
         T obj<T>(string n, Transform p) where T : Component => make(n, p, typeof(T)).GetComponent<T>();
-        T ui<T>(string n, Transform p) where T : Component => make(n, p, typeof(RectTransform), typeof(T)).GetComponent<T>();
         T hide<T>(T c) where T : Component { c.gameObject.SetActive(false); return c; }
-        GameObject asset(string n, params Type[] t) {
-            var g = Engine.CreatePrefab(n);
-            foreach (var x in t) g.AddComponent(x);
-            return g;
-        }
         GameObject fx(string n, float life) {
             var g = asset(n);
             g.AddComponent<SelfDestruct>().life = life;
             return g;
         }
-        AnimationClip clip(string n, float length) => new AnimationClip { name = n, length = length };
-        AudioClip snd(string n) => new AudioClip { name = n, length = 1 };
         Material mat(string n) => new Material(Shader.Find(n)) { name = n };
-        void button(string n, Transform p, UnityAction a) => ui<Button>(n, p).onClick.AddListener(a);
         SkinnedMeshRenderer body(Transform p) {
             var r = obj<SkinnedMeshRenderer>("body", p);
             r.sharedMaterials = new[] { mat("flag") };
@@ -77,20 +79,7 @@ public static partial class Scenes {
         coin.layer = ball.layer;
         coin.AddComponent<SphereCollider>().radius = 2;
 
-        // The rioter: an Object-type crisis whose tool carries Rioter; also the tutorial's crisis.
-        var torch = ScriptableObject.CreateInstance<ObjectData>();
-        torch.name = "rioter";
-        torch.objectType = ObjectData.ObjectType.Tool;
-        torch.additions = new[] { new ObjectData.Addition { model = asset("Torch", typeof(Rioter)), joint = CountryBallBase.Joint.HandRight } };
-        var rioter = ScriptableObject.CreateInstance<CrisisData>();
-        rioter.name = "rioter";
-        rioter.icon = new Sprite { name = "rioter" };
-        rioter.crisisType = CrisisData.CrisisType.CountryAction;
-        rioter.source = torch;
-        rioter.messages = new[] { "Riots! Someone is setting the streets on fire.", "A rioter is smashing shop windows." };
-        rioter.instructionData = new TutorialPanel.Data { title = "Rioter: tap him once to calm him down." };
-        var crises = new List<CrisisData> { rioter };
-        mainCrises(crises);
+        var crises = crisisAssets();
 
         var camGo = root("Main Camera", typeof(Camera), typeof(AudioSource), typeof(CameraController));
         camGo.tag = "MainCamera";
@@ -98,7 +87,7 @@ public static partial class Scenes {
         var cam = camGo.GetComponent<CameraController>();
         cam.dragSpeed = 180;
         cam.rollSound = camGo.GetComponent<AudioSource>();
-        cam.rollSound.clip = snd("roll");
+        cam.rollSound.clip = sound("roll");
         cam.rollSound.loop = true;
 
         var earth = root("Earth", typeof(SphereCollider));
@@ -138,17 +127,17 @@ public static partial class Scenes {
         }
         var tap = weapon<TapSystem>("tap");
         tap.tapEffect = fx("TapEffect", 1);
-        tap.tapCountry = snd("tapCountry");
-        tap.tapGround = snd("tapGround");
+        tap.tapCountry = sound("tapCountry");
+        tap.tapGround = sound("tapGround");
         var drone = weapon<Drone>("drone");
         var gun = weapon<Minigun>("minigun");
         gun.startSound = gun.gameObject.AddComponent<AudioSource>();
-        gun.startSound.clip = snd("gunStart");
+        gun.startSound.clip = sound("gunStart");
         gun.fireSound = gun.gameObject.AddComponent<AudioSource>();
-        gun.fireSound.clip = snd("gunFire");
+        gun.fireSound.clip = sound("gunFire");
         gun.fireSound.loop = true;
         gun.cameraCtrl = cam;
-        gun.uiRoot = make("MinigunUI", canvas, typeof(RectTransform));
+        gun.uiRoot = ui("MinigunUI", canvas);
         gun.crosshair = (RectTransform)ui<Image>("Crosshair", gun.uiRoot.transform).transform;
         gun.crosshair.position = new Vector3(Screen.width / 2, Screen.height / 2);
         gun.crosshairFill = ui<Image>("Fill", gun.crosshair);
@@ -156,7 +145,7 @@ public static partial class Scenes {
         var nuke = weapon<NuclearSystem>("nuke");
         nuke.coolDownDuration = 10;
         nuke.tapEffect = fx("NukeTarget", 3);
-        nuke.nukeSiren = snd("siren");
+        nuke.nukeSiren = sound("siren");
         var missile = asset("NuclearMissile");
         make("trail", missile.transform, typeof(ParticleSystem));
         nuke.missileSource = missile.AddComponent<NuclearMissile>();
@@ -196,7 +185,7 @@ public static partial class Scenes {
         var pause = ui<PausePanel>("PausePanel", canvas);
         button("Resume", pause.transform, pause.onExitTap);
         button("PauseButton", canvas, gc.onPauseTap);
-        var test = make("TestPanel", canvas, typeof(RectTransform));
+        var test = ui("TestPanel", canvas);
         var slider = ui<Slider>("TestDifficulty", test.transform);
         slider.maxValue = 200;
         slider.wholeNumbers = true;
@@ -215,7 +204,7 @@ public static partial class Scenes {
         on(EventTriggerType.Drag, cam.onEarthDrag);
         on(EventTriggerType.Drag, gc.OnEarthDrag);
         on(EventTriggerType.EndDrag, cam.onEarthDragEnd);
-        var over = make("GameOver", canvas, typeof(RectTransform));
+        var over = ui("GameOver", canvas);
         var buttons = ui<HorizontalLayoutGroup>("WeaponButtons", canvas);
         var wb = ui<BottomWeaponButton>("WeaponButton", buttons.transform);
         wb.image1 = ui<Image>("Icon", wb.transform);
@@ -223,7 +212,7 @@ public static partial class Scenes {
         wb.buttonDark = ui<Image>("Dark", wb.transform);
         wb.spriteOff = new Sprite { name = "off" };
         wb.spriteOn = new Sprite { name = "on" };
-        wb.clickSound = snd("click");
+        wb.clickSound = sound("click");
         HealthUI health(string n) {
             var g = asset(n, typeof(MeshRenderer));
             g.GetComponent<MeshRenderer>().sharedMaterial = mat("health");
@@ -236,7 +225,7 @@ public static partial class Scenes {
 
         AudioSource source(string n) {
             var a = gcGo.AddComponent<AudioSource>();
-            a.clip = snd(n);
+            a.clip = sound(n);
             return a;
         }
         gc.camera = cam;
@@ -253,17 +242,17 @@ public static partial class Scenes {
         over.SetActive(false);
         gc.sourceLibrary = new GameController.SourceLibrary { countryBall = countryBall, coin = coin, weaponButton = hide(wb) };
         gc.tutorLibrary = new GameController.TutorLibrary {
-            buttonBlock = make("ButtonBlock", canvas, typeof(RectTransform)), leadingPath = path, tutorCrisis = rioter,
+            buttonBlock = ui("ButtonBlock", canvas), leadingPath = path, tutorCrisis = crises[0],
             blackBlock1 = ui<Image>("BlackBlock", canvas), arrow = hide(obj<EarthObjectMarker>("Arrow", tutorRoot)),
-            ring = make("Ring", canvas, typeof(RectTransform))
+            ring = ui("Ring", canvas)
         };
         gc.gameLibrary = new GameController.GameLibrary { leftBall = upperBall("LeftBall", false), rightBall = upperBall("RightBall", true), crisises = crises.ToArray() };
         gc.setting = new GameController.Setting { HappinessRecover = 0.02f, learningCurve = new AnimationCurve(new Keyframe(0, 0), new Keyframe(1, 1)) };
         gc.soundLibrary = new GameController.SoundLibrary {
-            nukeSiren = nuke.nukeSiren, droneFlight = source("droneFlight"), musicNormal = snd("musicNormal"), musicUrgent = snd("musicUrgent"),
-            switchAttack = snd("switchAttack"), coins = snd("coins"), music = snd("music"), losingAlert = source("losingAlert"), failTap = snd("failTap")
+            nukeSiren = nuke.nukeSiren, droneFlight = source("droneFlight"), musicNormal = sound("musicNormal"), musicUrgent = sound("musicUrgent"),
+            switchAttack = sound("switchAttack"), coins = sound("coins"), music = sound("music"), losingAlert = source("losingAlert"), failTap = sound("failTap")
         };
-        foreach (var r in roots) r.SetActive(true);
+        wake();
     }
 
     // Status lines of the main scene: score, happiness, weapons, crises (screen point if tappable), bubble, panels.

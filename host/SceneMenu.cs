@@ -30,34 +30,12 @@ public static partial class Scenes {
     }
 
     static void buildMenu() {
-        var roots = new List<GameObject>();
-        GameObject root(string n, params Type[] t) {
-            var g = new GameObject(n);
-            g.SetActive(false);
-            roots.Add(g);
-            foreach (var x in t) g.AddComponent(x);
-            return g;
-        }
-        GameObject ui(string n, Transform p, params Type[] t) => make(n, p, new[] { typeof(RectTransform) }.Concat(t).ToArray());
-        T uiOf<T>(string n, Transform p) where T : Component => ui(n, p, typeof(T)).GetComponent<T>();
         RectTransform rect(string n, Transform p, float w, float h, float y = 0) {
             var r = (RectTransform)ui(n, p).transform;
             r.sizeDelta = new Vector2(w, h);
             r.localPosition = new Vector3(0, y);
             return r;
         }
-        Button button(string n, Transform p, UnityAction a) {
-            var b = uiOf<Button>(n, p);
-            b.onClick.AddListener(a);
-            return b;
-        }
-        Text text(string n, Transform p, string s = "") {
-            var t = uiOf<Text>(n, p);
-            t.text = s;
-            return t;
-        }
-        AnimationClip clip(string n, float length) => new AnimationClip { name = n, length = length };
-        AudioClip snd(string n, float length = 1) => new AudioClip { name = n, length = length };
         CountryData country(string path) => Resources.Load<CountryData>(path);
         // A menu ball: the flag material on a skinned renderer, as CountryBallBackground reads it.
         CountryBallBackground ball(string n, Transform p, CountryData c, bool animated = false) {
@@ -76,14 +54,9 @@ public static partial class Scenes {
             p.lockIcon = ui("lock", g.transform);
             p.ball = ui("ball", g.transform);
             p.line = ui("line", g.transform);
-            p.flag = uiOf<RawImage>("flag", p.ball.transform);
-            p.uniqueProfile = uiOf<RawImage>("unique", g.transform);
+            p.flag = ui<RawImage>("flag", p.ball.transform);
+            p.uniqueProfile = ui<RawImage>("unique", g.transform);
             return p;
-        }
-        GameObject asset(string n) {
-            var g = Engine.CreatePrefab(n);
-            g.AddComponent<RectTransform>();
-            return g;
         }
         void names(Transform parent, Func<int, string> f) {
             int i = 0;
@@ -96,7 +69,7 @@ public static partial class Scenes {
         var cam = make("UICamera", top.transform, typeof(Camera)).GetComponent<Camera>();
         cam.transform.position = new Vector3(0, 0, -Screen.height * 0.866f); // the screen fills its 60 degree view
         main.uiCamera = cam;
-        main.musicList = new[] { snd("menuMusic", 120) };
+        main.musicList = new[] { sound("menuMusic", 120) };
         var trans = rect("Transition", top.transform, Screen.width, Screen.height);
         trans.gameObject.AddComponent<CanvasGroup>();
         trans.gameObject.SetActive(false);
@@ -106,7 +79,7 @@ public static partial class Scenes {
         var baseUI = root("BaseUI", typeof(RectTransform), typeof(Canvas));
         ((RectTransform)baseUI.transform).sizeDelta = new Vector2(Screen.width, Screen.height);
         main.baseUI = baseUI.GetComponent<Canvas>();
-        var scroll = uiOf<CustomScrollRect>("DragArea", baseUI.transform);
+        var scroll = ui<CustomScrollRect>("DragArea", baseUI.transform);
         scroll.content = rect("Content", scroll.transform, Screen.width, Screen.height);
         main.scrollContent = scroll.content.gameObject;
         main.scrollDrag = main.scrollFollow = scroll;
@@ -141,12 +114,12 @@ public static partial class Scenes {
         set.buttonPointBased = button("PointBasedButton", u, set.onPointBasedTap);
         set.buttonTestMode = button("TestModeButton", u, set.onTestTap);
         text("Label", set.buttonTestMode.transform, "Test Mode\nOff");
-        set.tutorialToggle = uiOf<Toggle>("TutorialToggle", u);
+        set.tutorialToggle = ui<Toggle>("TutorialToggle", u);
         set.tutorialToggle.onValueChanged.AddListener(v => set.onTutorialToggle());
-        set.everyPlayToggle = uiOf<Toggle>("RecordingToggle", u);
+        set.everyPlayToggle = ui<Toggle>("RecordingToggle", u);
         set.everyPlayToggle.onValueChanged.AddListener(v => set.onEveryPlayToggle());
-        set.musicSlider = uiOf<Slider>("MusicSlider", u);
-        set.soundSlider = uiOf<Slider>("SoundSlider", u);
+        set.musicSlider = ui<Slider>("MusicSlider", u);
+        set.soundSlider = ui<Slider>("SoundSlider", u);
         set.scene = "main";
         button("ClearDataButton", u, set.onClearTap);
         for (int i = 1; i <= 4; i++) {
@@ -161,7 +134,7 @@ public static partial class Scenes {
         av.unitedNations = ball("UnitedNations", pageOf(1).transform, null, true);
         av.avatar = ball("AvatarBall", pageOf(1).transform, null);
         av.countrLabel = text("AvatarTitle", u);
-        var avatarButton = asset("AvatarProfile");
+        var avatarButton = asset("AvatarProfile", typeof(RectTransform));
         avatarButton.AddComponent<Button>();
         av.buttonSource = profile(avatarButton);
         av.buttonsPanel = rect("Grid", u, 400, 300);
@@ -169,7 +142,7 @@ public static partial class Scenes {
         av.haircutRotation = new Vector3(0, 30, 0);
         av.haircutEffect = make("HaircutEffect", pageOf(1).transform, typeof(ParticleSystem)).GetComponent<ParticleSystem>();
         av.haircutAnimation = clip("haircut", 1);
-        av.haircutSource = snd("haircut");
+        av.haircutSource = sound("haircut");
         av.defaultBallModel = new Mesh { name = "ball" };
         button("AvatarLeftButton", u, av.onLeftTap);
         button("AvatarRightButton", u, av.onRightTap);
@@ -195,8 +168,8 @@ public static partial class Scenes {
         shop.resultCountrProfile = profile(ui("ResultProfile", shop.resultPanel.transform));
         shop.resultCountryText = text("ResultText", shop.resultPanel.transform);
         button("ResultOkayButton", shop.resultPanel.transform, shop.onResultOkayTap);
-        shop.drawSound = snd("draw", 2);
-        shop.alertPanel = uiOf<CanvasGroup>("AlertPanel", u);
+        shop.drawSound = sound("draw", 2);
+        shop.alertPanel = ui<CanvasGroup>("AlertPanel", u);
         shop.alertText = text("AlertText", shop.alertPanel.transform);
         button("AdButton", u, shop.onAdTap);
         button("DrawButton", u, shop.onDrawTap);
@@ -228,23 +201,18 @@ public static partial class Scenes {
         // Comics: one entry per crisis (the main scene's CrisisData) and per ending, the viewer panel.
         var comic = pageOf(5).AddComponent<MenuComicController>();
         u = uiOfPage(5);
-        var rioter = ScriptableObject.CreateInstance<CrisisData>();
-        rioter.name = "rioter";
-        rioter.instructionData = new TutorialPanel.Data { title = "Rioter: tap him once to calm him down.",
-            images = new[] { new Sprite { name = "rioter1" }, new Sprite { name = "rioter2" } } };
-        var crises = new List<CrisisData> { rioter };
-        mainCrises(crises);
+        var crises = crisisAssets();
         comic.comics = crises.Select(c => new MenuComicController.ComicData { title = c.instructionData.title, crisis = c }).ToArray();
         comic.animations = ((MainData.GameOverType[])Enum.GetValues(typeof(MainData.GameOverType))).Select(t =>
             new MenuComicController.AnimationData { title = t == MainData.GameOverType.Unknown ? "Opening" : t.ToString(), gameover = t }).ToArray();
         comic.comicRoot = rect("Comics", u, 300, 600);
         comic.animationRoot = rect("Endings", u, 300, 600);
-        var entry = asset("ComicEntry");
+        var entry = asset("ComicEntry", typeof(RectTransform));
         comic.buttonSource = entry.AddComponent<Button>();
         text("Title", entry.transform);
         ui("lock", entry.transform);
         comic.comicPanel = ui("ComicPanel", u);
-        comic.image = uiOf<Image>("ComicImage", comic.comicPanel.transform);
+        comic.image = ui<Image>("ComicImage", comic.comicPanel.transform);
         button("ComicNextButton", comic.comicPanel.transform, comic.onNextTap);
         button("ComicLastButton", comic.comicPanel.transform, comic.onLastTap);
         button("ComicExitButton", comic.comicPanel.transform, comic.onExitTap);
@@ -257,15 +225,15 @@ public static partial class Scenes {
         game.slots = new Image[3];
         for (int i = 0; i < 3; i++) {
             int n = i;
-            game.slots[i] = uiOf<Image>("Slot" + i, u);
+            game.slots[i] = ui<Image>("Slot" + i, u);
             game.slots[i].gameObject.AddComponent<Button>().onClick.AddListener(() => game.onSelectedWeaponRemove(n));
         }
         var weapons = Resources.LoadAll<PlayerWeaponData>("weapon");
         var list = ui("WeaponList", u).transform;
-        var wb = uiOf<MenuGameControllerButton>("WeaponTemplate", list);
+        var wb = ui<MenuGameControllerButton>("WeaponTemplate", list);
         wb.mainButton = wb.gameObject.AddComponent<Button>();
-        wb.icon = uiOf<Image>("Icon", wb.transform);
-        wb.infoButton = uiOf<Button>("Info", wb.transform);
+        wb.icon = ui<Image>("Icon", wb.transform);
+        wb.infoButton = ui<Button>("Info", wb.transform);
         game.buttonSource = wb;
         game.weaponList = weapons;
         game.playButton = button("PlayButton", u, main.onPlayTap);
@@ -273,14 +241,14 @@ public static partial class Scenes {
         game.infoTitle = text("InfoTitle", game.infoPanel.transform);
         game.infoDescription = text("InfoDescription", game.infoPanel.transform);
         button("InfoCloseButton", game.infoPanel.transform, () => game.infoPanel.SetActive(false));
-        game.soundAdd = snd("add");
-        game.soundRemove = snd("remove");
-        game.soundFail = snd("fail");
-        game.bigScreenCanvas = uiOf<Canvas>("BigScreen", pageOf(6).transform);
+        game.soundAdd = sound("add");
+        game.soundRemove = sound("remove");
+        game.soundFail = sound("fail");
+        game.bigScreenCanvas = ui<Canvas>("BigScreen", pageOf(6).transform);
         var tutor = ui("Tutor", u);
         var bubble = ui("Bubble", tutor.transform);
         game.tutorLibrary = new MenuGameController.TutorLibrary {
-            root = tutor, black = uiOf<Image>("Black", tutor.transform), usa = rect("Usa", tutor.transform, 200, 200),
+            root = tutor, black = ui<Image>("Black", tutor.transform), usa = rect("Usa", tutor.transform, 200, 200),
             bubble = bubble.transform, bubbleText = text("BubbleText", bubble.transform)
         };
         game.beforeSpeech = new[] { "Welcome, new leader!", "Every leader takes three weapons to keep the world happy." };
@@ -299,7 +267,7 @@ public static partial class Scenes {
             names(list, i => i == 0 ? "WeaponTemplate" : "Weapon_" + weapons[i - 1].name);
             foreach (Transform t in list) t.GetComponent<MenuGameControllerButton>().infoButton.name = "Info_" + t.name.Replace("Weapon_", "");
         };
-        foreach (var r in roots) r.SetActive(true);
+        wake();
     }
 
     // Status lines of the menu: settings, music, opened links; the open page's texts, buttons, balls and images.

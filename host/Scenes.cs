@@ -1,7 +1,10 @@
 // The scene builders: in code, the plainest object set each scene's scripts dereference, wired as the scene would wire it.
 using System;
+using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.UI;
 
 public static partial class Scenes {
     /// <summary>Build index 0 is the first scene, as in the game's build settings.</summary>
@@ -19,6 +22,47 @@ public static partial class Scenes {
         foreach (var type in components) g.AddComponent(type);
         return g;
     }
+
+    static readonly List<GameObject> roots = new List<GameObject>();
+
+    /// <summary>An inactive scene root: wake() activates the roots once their fields are set, as a scene load does.</summary>
+    static GameObject root(string name, params Type[] components) {
+        var g = new GameObject(name);
+        g.SetActive(false);
+        roots.Add(g);
+        foreach (var type in components) g.AddComponent(type);
+        return g;
+    }
+
+    static void wake() {
+        foreach (var g in roots) g.SetActive(true);
+        roots.Clear();
+    }
+
+    /// <summary>A prefab asset: no lifecycle until the game instantiates it.</summary>
+    static GameObject asset(string name, params Type[] components) {
+        var g = Engine.CreatePrefab(name);
+        foreach (var type in components) g.AddComponent(type);
+        return g;
+    }
+
+    static GameObject ui(string name, Transform parent) => make(name, parent, typeof(RectTransform));
+    static T ui<T>(string name, Transform parent) where T : Component => make(name, parent, typeof(RectTransform), typeof(T)).GetComponent<T>();
+
+    static Text text(string name, Transform parent, string s = "") {
+        var t = ui<Text>(name, parent);
+        t.text = s;
+        return t;
+    }
+
+    static Button button(string name, Transform parent, UnityAction action) {
+        var b = ui<Button>(name, parent);
+        b.onClick.AddListener(action);
+        return b;
+    }
+
+    static AnimationClip clip(string name, float length) => new AnimationClip { name = name, length = length };
+    static AudioClip sound(string name, float length = 1) => new AudioClip { name = name, length = length };
 
     /// <summary>Sets a private serialised field, as a scene file would.</summary>
     public static void set(object target, string field, object value) {

@@ -2,7 +2,6 @@
 using System;
 using System.Linq;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using Xunit;
 using Object = UnityEngine.Object;
 
@@ -47,8 +46,7 @@ public class CrisisTests {
             Play.run($"tap {p.x:0} {p.y:0}");
         }
     }
-    static void weapon(int i) =>
-        PointerEvents.Send(Object.FindObjectsOfType<BottomWeaponButton>()[i].gameObject, EventTriggerType.PointerClick, new PointerEventData());
+    static void weapon(int n) => Play.run("click WeaponButton(Clone) " + n);
     static void waitFor(Func<bool> done, float seconds) {
         for (float t = 0; t < seconds && !done(); t += 0.5f) Play.run("wait 0.5");
     }
@@ -87,7 +85,7 @@ public class CrisisTests {
         Assert.True(before - gc.happiness > 0.04f);
         Assert.Contains(CountryBall.list, b => Vector3.Distance(b.transform.position, at) < 25 && b.hp < 6);
         var repel = spawn<EnemyNuke>("enemy_nuke").GetComponentInParent<RepulsiveObject>();
-        weapon(1);
+        weapon(2);
         for (int i = 0; i < 8 && repel; i++) {
             tap(repel, 1);
             Play.run("wait 2.2");
@@ -119,6 +117,7 @@ public class CrisisTests {
         Assert.Contains("health bars: alien 0.00", status());
         Play.run("wait 2.1");
         Assert.False(a);
+        Assert.Equal(0, gc.uiLibrary.crisisIcons.transform.childCount);
     }
 
     [Fact]
@@ -145,10 +144,10 @@ public class CrisisTests {
         waitFor(() => CountryBall.list.Any(b => b.hp < b.hpMax), 15);
         Assert.Contains(CountryBall.list, b => b.hp < b.hpMax);
         for (int i = 0; i < 4 && repel; i++) {
-            weapon(1);
+            weapon(2);
             tap(repel, 1);
             Play.run("wait 2.1");
-            weapon(2);
+            weapon(3);
             look(repel, 15);
             Play.run("hold 640 360 7");
         }

@@ -82,7 +82,7 @@ public class MainSceneTests : IDisposable {
         Assert.Contains("Drag the screen", Play.run("wait 17.5", "status"));
         Assert.Contains("instruction: Rioter", Play.run("drag 400 360 900 360", "wait 17", "status"));
         var rioter = RepulsiveObject.list.Single();
-        Play.run("click TutorialNext");
+        Play.run("click TutorialNext", "click TutorialNext");
         for (int i = 0; i < 5 && !Play.run("status").Contains("Seems like you find"); i++) bringIntoView(rioter, 288);
         Assert.Contains("press the leftest button", Play.run("wait 8", "status"));
         Play.run("click WeaponButton(Clone)");
@@ -98,7 +98,7 @@ public class MainSceneTests : IDisposable {
         start(calm: false);
         Assert.Contains("instruction: Rioter", Play.run("wait 5.5", "status"));
         Assert.Equal(0f, Time.timeScale);
-        string status = Play.run("click TutorialNext", "wait 6", "status");
+        string status = Play.run("click TutorialNext", "click TutorialNext", "wait 6", "status");
         Assert.DoesNotContain("instruction", status);
         Assert.Equal(RepulsiveObject.list.Count, gc.uiLibrary.crisisIcons.transform.childCount);
         for (int i = 0; i < 10 && RepulsiveObject.list.Count > 0; i++) tapOn(RepulsiveObject.list[0]);
@@ -359,7 +359,7 @@ public class MainSceneTests : IDisposable {
     [Fact]
     public void TestPanelSpawnsEachCrisisTypeAndSetsTheDifficulty() {
         start(() => MainData.testMode = true, calm: false);
-        Play.run("click spawn_rioter", "click TutorialNext");
+        Play.run("click spawn_rioter", "click TutorialNext", "click TutorialNext");
         Assert.Single(RepulsiveObject.list);
         Play.run("wait 10");
         Assert.Single(RepulsiveObject.list);
