@@ -8,7 +8,6 @@ public static partial class Scenes {
     static partial void mainCrises(System.Collections.Generic.List<CrisisData> crises) => crises.AddRange(Scenes.crises());
 
     static CrisisData[] crises() {
-        var cbTemp = Resources.Load<GameObject>("Prefabs/CountryBall"); if (cbTemp && !cbTemp.GetComponent<ShadowObject>()) cbTemp.AddComponent<ShadowObject>(); // TEMP until SceneMain has it
         var fx = asset("Effect", typeof(SelfDestruct));
         var talk = new Texture2D(1, 1);
         T prefab<T>(string n, params System.Type[] others) where T : Component => asset(n, others).AddComponent<T>();

@@ -60,6 +60,7 @@ public static partial class Scenes {
         var ballCollider = ball.AddComponent<SphereCollider>();
         ballCollider.center = center.localPosition;
         ballCollider.radius = 3;
+        ball.AddComponent<ShadowObject>();
         var corpseGo = asset("Corpse");
         GameObject[] bones = { make("bone", corpseGo.transform), make("skull", corpseGo.transform), make("skeleton", corpseGo.transform) };
         var corpse = corpseGo.AddComponent<Corpse>();
