@@ -107,11 +107,8 @@ public static class Program {
         Engine.Frame(frameTime);
     }
 
-    /// <summary>The game's drag area: the EventTrigger that a scene names "DragArea", else the whole screen.</summary>
-    static GameObject dragArea() {
-        var area = GameObject.Find("DragArea");
-        return area;
-    }
+    /// <summary>The game's drag area: the active object that a scene names "DragArea" (none: the pointer events go nowhere).</summary>
+    static GameObject dragArea() => GameObject.Find("DragArea");
 
     static void tap(Vector2 position, float seconds) {
         var data = new PointerEventData { position = position, pressPosition = position };
