@@ -60,7 +60,7 @@ public static partial class Scenes {
         var ballCollider = ball.AddComponent<SphereCollider>();
         ballCollider.center = center.localPosition;
         ballCollider.radius = 3;
-        ball.AddComponent<ShadowObject>();
+        ball.AddComponent<ShadowObject>().size = 6;
         var corpseGo = asset("Corpse");
         GameObject[] bones = { make("bone", corpseGo.transform), make("skull", corpseGo.transform), make("skeleton", corpseGo.transform) };
         var corpse = corpseGo.AddComponent<Corpse>();
@@ -90,6 +90,21 @@ public static partial class Scenes {
         cam.rollSound = camGo.GetComponent<AudioSource>();
         cam.rollSound.clip = sound("roll");
         cam.rollSound.loop = true;
+
+        // The sky's gradient and stars follow the camera's angle; the balls' shadows lie on the ground.
+        var sky = root("Sky").AddComponent<SkyManager>();
+        sky.background = obj<MeshRenderer>("Background", sky.transform);
+        sky.background.sharedMaterial = mat("sky");
+        sky.starSystem = obj<ParticleSystem>("Stars", sky.transform);
+        sky.starSystem.maxParticles = 300;
+        sky.starSystem.gameObject.AddComponent<ParticleSystemRenderer>().sharedMaterial = mat("star");
+        sky.starAppearCurve = new AnimationCurve(new Keyframe(0.25f, 0), new Keyframe(0.75f, 1));
+        obj<SkyPaint>("Atmosphere", sky.transform).gameObject.AddComponent<MeshRenderer>().sharedMaterial = mat("atmosphere");
+        var shadows = root("Shadows", typeof(ParticleSystem), typeof(ParticleSystemRenderer));
+        shadows.GetComponent<ParticleSystemRenderer>().sharedMaterial = mat("shadow");
+        var shadow = shadows.AddComponent<ShadowManager>();
+        shadow.ground = MainData.EarthRadius;
+        shadow.angle = new Vector3(90, 0, 0);
 
         var earth = root("Earth", typeof(SphereCollider));
         earth.layer = LayerMask.NameToLayer("BG");
@@ -127,7 +142,8 @@ public static partial class Scenes {
             return w;
         }
         var tap = weapon<TapSystem>("tap");
-        tap.tapEffect = fx("TapEffect", 1);
+        tap.tapEffect = asset("TapEffect", typeof(MeshRenderer), typeof(TapEffect));
+        tap.tapEffect.GetComponent<MeshRenderer>().sharedMaterial = mat("tap");
         tap.tapCountry = sound("tapCountry");
         tap.tapGround = sound("tapGround");
         var drone = weapon<Drone>("drone");
@@ -223,6 +239,9 @@ public static partial class Scenes {
         var tutorRoot = root("Tutor").transform;
         var path = obj<LeadingPath>("LeadingPath", tutorRoot);
         path.GetComponent<MeshRenderer>().sharedMaterial = mat("path");
+        path.textureOffset = new Vector2(0, -1);
+        var arrow = obj<EarthObjectMarker>("Arrow", tutorRoot);
+        arrow.relativeOffset = new Vector3(0, 10, 0);
 
         AudioSource source(string n) {
             var a = gcGo.AddComponent<AudioSource>();
@@ -244,7 +263,7 @@ public static partial class Scenes {
         gc.sourceLibrary = new GameController.SourceLibrary { countryBall = countryBall, coin = coin, weaponButton = hide(wb) };
         gc.tutorLibrary = new GameController.TutorLibrary {
             buttonBlock = ui("ButtonBlock", canvas), leadingPath = path, tutorCrisis = crises[0],
-            blackBlock1 = ui<Image>("BlackBlock", canvas), arrow = hide(obj<EarthObjectMarker>("Arrow", tutorRoot)),
+            blackBlock1 = ui<Image>("BlackBlock", canvas), arrow = hide(arrow),
             ring = ui("Ring", canvas)
         };
         gc.gameLibrary = new GameController.GameLibrary { leftBall = upperBall("LeftBall", false), rightBall = upperBall("RightBall", true), crisises = crises.ToArray() };
@@ -256,7 +275,7 @@ public static partial class Scenes {
         wake();
     }
 
-    // Status lines of the main scene: score, happiness, weapons, crises (screen point if tappable), bubble, panels.
+    // Status lines of the main scene: score, happiness, weapons, crises (screen point if tappable), sky and shadows, bubble, panels.
     public static void statusMain(TextWriter o) {
         var gc = GameController.instance;
         if (gc == null) return;
@@ -272,6 +291,9 @@ public static partial class Scenes {
             bool seen = Physics.Raycast(cam.ScreenPointToRay(p), out hit, 9999, 1 << 8 | 1 << 9) && hit.collider.GetComponentInParent<RepulsiveObject>() == r;
             return $"{r.data.name} at {p.x:0} {p.y:0}" + (seen ? "" : " (hidden)");
         })));
+        var sky = Object.FindObjectOfType<SkyManager>();
+        o.WriteLine($"sky: {sky.background.sharedMaterial.GetFloat("_Pointer"):0.00}, stars " + (sky.starSystem.gameObject.activeSelf ? "shown" : "hidden")
+            + $", shadows: {Object.FindObjectOfType<ShadowManager>().GetComponent<ParticleSystem>().particleCount}");
         if (ui.upperTextBubble.isShowingText()) o.WriteLine("bubble: " + ui.upperTextBubble.text.text);
         if (ui.tutorialPanel.gameObject.activeSelf) o.WriteLine("instruction: " + ui.tutorialPanel.title.text);
         if (ui.pausePanel.gameObject.activeSelf) o.WriteLine("paused");

@@ -29,6 +29,7 @@ public class DailyAnimationBehaviour : AdditionalAI
 		while (GetComponent<Animation> ().isPlaying) {
 			yield return null;
 		}
+		ball.doNextAction ();
 	}
 
 	/// <summary>

@@ -70,6 +70,7 @@ namespace UnityEngine {
 
     public static class GUI {
         public static Color color = Color.white;
-        public static void Label(Rect position, string text) { }
+        public static string lastLabel;
+        public static void Label(Rect position, string text) { lastLabel = text; }
     }
 }
