@@ -142,13 +142,6 @@ public static partial class Scenes {
 
     // Status lines of the crises: the infected (screen point if tappable) and the health bars shown.
     public static void statusCrises(TextWriter o) {
-        var cam = Camera.main;
-        string at(Component c) {
-            var s = c.GetComponent<SphereCollider>();
-            Vector3 p = cam.WorldToScreenPoint(s.transform.TransformPoint(s.center));
-            RaycastHit hit;
-            return $"{p.x:0} {p.y:0}" + (Physics.Raycast(cam.ScreenPointToRay(p), out hit, 9999, 1 << 8 | 1 << 9) && hit.collider == s ? "" : " (hidden)");
-        }
         var zombies = Object.FindObjectsOfType<ZombieBehaviour>();
         if (zombies.Length > 0) o.WriteLine("zombies: " + string.Join(", ", zombies.Select(at)));
         var bars = Object.FindObjectsOfType<HealthUI>().Where(h => h.target).ToArray();

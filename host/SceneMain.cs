@@ -283,14 +283,7 @@ public static partial class Scenes {
         o.WriteLine($"score: {ui.score.text}, happiness: {gc.happiness:0.00}, round: {gc.solvedSpawns}, balls: {CountryBall.list.Count}, coins picked: {TempData.current.coinRecord}");
         var active = gc.weapons.FirstOrDefault(w => w.isActiviated());
         o.WriteLine("weapon: " + (active ? active.data.name : "none") + " of " + string.Join(", ", Object.FindObjectsOfType<BottomWeaponButton>().Select(b => b.target.data.name)));
-        var cam = Camera.main;
-        o.WriteLine("crises: " + string.Join(", ", RepulsiveObject.list.Select(r => {
-            var c = r.GetComponentInChildren<SphereCollider>();
-            Vector3 p = cam.WorldToScreenPoint(c ? c.transform.TransformPoint(c.center) : r.transform.position);
-            RaycastHit hit;
-            bool seen = Physics.Raycast(cam.ScreenPointToRay(p), out hit, 9999, 1 << 8 | 1 << 9) && hit.collider.GetComponentInParent<RepulsiveObject>() == r;
-            return $"{r.data.name} at {p.x:0} {p.y:0}" + (seen ? "" : " (hidden)");
-        })));
+        o.WriteLine("crises: " + string.Join(", ", RepulsiveObject.list.Select(r => $"{r.data.name} at " + at(r))));
         var sky = Object.FindObjectOfType<SkyManager>();
         o.WriteLine($"sky: {sky.background.sharedMaterial.GetFloat("_Pointer"):0.00}, stars " + (sky.starSystem.gameObject.activeSelf ? "shown" : "hidden")
             + $", shadows: {Object.FindObjectOfType<ShadowManager>().GetComponent<ParticleSystem>().particleCount}");

@@ -64,6 +64,25 @@ public static partial class Scenes {
     static AnimationClip clip(string name, float length) => new AnimationClip { name = name, length = length };
     static AudioClip sound(string name, float length = 1) => new AudioClip { name = name, length = length };
 
+    /// <summary>Where the player sees c on screen: its collider's centre, else its position.</summary>
+    public static Vector3 screenPoint(Component c) {
+        var s = c.GetComponentInChildren<SphereCollider>();
+        return Camera.main.WorldToScreenPoint(s ? s.transform.TransformPoint(s.center) : c.transform.position);
+    }
+
+    /// <summary>Whether a tap on c's screen point reaches c (nothing on the "Objects" or "BG" layers hides it).</summary>
+    public static bool seen(Component c) {
+        RaycastHit hit;
+        return Physics.Raycast(Camera.main.ScreenPointToRay(screenPoint(c)), out hit, 9999, 1 << 8 | 1 << 9)
+            && hit.collider.GetComponentInParent(c.GetType()) == c;
+    }
+
+    /// <summary>c's screen point for the status lines, "(hidden)" when a tap there would not reach it.</summary>
+    static string at(Component c) {
+        Vector3 p = screenPoint(c);
+        return $"{p.x:0} {p.y:0}" + (seen(c) ? "" : " (hidden)");
+    }
+
     /// <summary>Sets a private serialised field, as a scene file would.</summary>
     public static void set(object target, string field, object value) {
         target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.FlattenHierarchy).SetValue(target, value);

@@ -19,18 +19,9 @@ public class CrisisTests {
         Play.run("click spawn_" + crisis, "click TutorialNext");
         return Object.FindObjectsOfType<T>().Last();
     }
-    static Vector3 screen(Component c) {
-        var s = c.GetComponentInChildren<SphereCollider>();
-        return Camera.main.WorldToScreenPoint(s.transform.TransformPoint(s.center));
-    }
-    static bool seen(Component c) {
-        RaycastHit hit;
-        return Physics.Raycast(Camera.main.ScreenPointToRay(screen(c)), out hit, 9999, 1 << 8 | 1 << 9)
-            && hit.collider.GetComponentInParent(c.GetType()) == c;
-    }
     // Drags the globe until c shows within r pixels of the screen's centre (a drag turns it twice as far as the finger went, coasting on after release).
     static void look(Component c, float r = 150) {
-        for (int i = 0; i < 8 && !(seen(c) && ((Vector2)screen(c) - new Vector2(640, 360)).magnitude < r); i++) {
+        for (int i = 0; i < 8 && !(Scenes.seen(c) && ((Vector2)Scenes.screenPoint(c) - new Vector2(640, 360)).magnitude < r); i++) {
             var s = c.GetComponentInChildren<SphereCollider>();
             var l = Quaternion.Inverse(Camera.main.transform.rotation) * s.transform.TransformPoint(s.center);
             float yaw = (MathF.Atan2(l.x, l.z) * 180 / MathF.PI + 360) % 360 - 180, k = Screen.width / 360f;
@@ -41,8 +32,8 @@ public class CrisisTests {
     // Taps c (looking for it first) until it is beaten or the taps run out.
     static void tap(Component c, int times) {
         for (int i = 0; i < times && c && !(c is Behaviour b && !b.enabled); i++) {
-            if (!seen(c)) look(c);
-            var p = screen(c);
+            if (!Scenes.seen(c)) look(c);
+            var p = Scenes.screenPoint(c);
             Play.run($"tap {p.x:0} {p.y:0}");
         }
     }

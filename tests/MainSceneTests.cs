@@ -25,40 +25,23 @@ public class MainSceneTests : IDisposable {
     static Action weapons(params string[] names) =>
         () => MainData.weaponSelectedList = names.Select(n => MainData.weaponList.Find(w => w.name == n)).ToList();
 
-    // Where the player sees c on screen (its collider's centre), and whether nothing hides it.
-    static Vector3 screen(Component c) {
-        var s = c.GetComponentInChildren<SphereCollider>();
-        return Camera.main.WorldToScreenPoint(s ? s.transform.TransformPoint(s.center) : c.transform.position);
-    }
-    static bool seen(Component c) {
-        RaycastHit hit;
-        return Physics.Raycast(Camera.main.ScreenPointToRay(screen(c)), out hit, 9999, 1 << 8 | 1 << 9)
-            && hit.collider.gameObject.GetComponentInParent(c.GetType()) == c;
-    }
-
     // Drags the globe until c shows near the point (a drag coasts on about as far again after release).
     static void bringIntoView(Component c, float y = 360) {
         var target = new Vector2(640, y);
         for (int i = 0; i < 12; i++) {
             bool front = Vector3.Dot(c.transform.position.normalized, Camera.main.transform.position.normalized) > 0.4f;
-            Vector2 p = screen(c), to = front ? p + (target - p) * 0.53f : centre - (Vector2)((Vector3)(p - centre)).normalized * 100;
-            if (seen(c) && (p - target).magnitude < 40) return;
+            Vector2 p = Scenes.screenPoint(c), to = front ? p + (target - p) * 0.53f : centre - (Vector2)((Vector3)(p - centre)).normalized * 100;
+            if (Scenes.seen(c) && (p - target).magnitude < 40) return;
             Play.run(front ? $"drag {p.x:0} {p.y:0} {to.x:0} {to.y:0}" : $"drag 640 360 {to.x:0} {to.y:0}", "wait 1");
         }
     }
     static void tapOn(Component c, int times = 1) {
         bringIntoView(c);
-        for (int i = 0; i < times && c; i++) Play.run($"tap {screen(c).x:0} {screen(c).y:0}");
-    }
-    static string ground() {
-        RaycastHit hit;
-        for (int x = 400; ; x += 7)
-            if (Physics.Raycast(Camera.main.ScreenPointToRay(new Vector3(x, 360)), out hit, 9999, 1 << 8 | 1 << 9) && hit.collider.gameObject.layer == 9)
-                return $"tap {x} 360";
+        for (int i = 0; i < times && c; i++) Play.run($"tap {Scenes.screenPoint(c).x:0} {Scenes.screenPoint(c).y:0}");
     }
 
     static CountryBall visibleBall() =>
-        CountryBall.getInnocentList().Where(seen).OrderBy(b => ((Vector2)screen(b) - centre).magnitude).First();
+        CountryBall.getInnocentList().Where(Scenes.seen).OrderBy(b => ((Vector2)Scenes.screenPoint(b) - centre).magnitude).First();
     static void clickWeapon(int i) => Play.run($"click WeaponButton(Clone) {i + 1}");
     static string face(CountryBall b) => b.getFlagMaterial().GetTexture("_FaceTex").name;
     static bool avatarPlays(string clip) => gc.gameLibrary.rightBall.GetComponent<Animation>().IsPlaying(clip);
@@ -239,7 +222,7 @@ public class MainSceneTests : IDisposable {
         Assert.Equal(1, TempData.current.tapRecord);
         Assert.True(ball.GetComponent<Animation>().IsPlaying("press"));
         Assert.Equal(9f, ball.hp, 0);
-        Play.run(ground());
+        Play.run(Play.groundTap());
         Assert.NotNull(GameObject.Find("TapEffect(Clone)"));
         Assert.Equal(1, TempData.current.tapRecord);
     }
@@ -282,7 +265,7 @@ public class MainSceneTests : IDisposable {
         Assert.True(avatarPlays("keyUp"));
         var ball = visibleBall();
         Vector3 from = ball.transform.position;
-        Play.run($"tap {screen(ball).x:0} {screen(ball).y:0}");
+        Play.run($"tap {Scenes.screenPoint(ball).x:0} {Scenes.screenPoint(ball).y:0}");
         Assert.Equal(1, TempData.current.nukeRecord);
         Assert.True(avatarPlays("keyDown"));
         Assert.NotNull(Object.FindObjectOfType<NuclearMissile>());

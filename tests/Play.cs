@@ -1,5 +1,6 @@
 // Drives the host as a player would: a fresh start on its own prefs file, then typed commands.
 using System.IO;
+using UnityEngine;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -11,6 +12,14 @@ public static class Play {
     public static void start(string prefs = null, int seed = 0) {
         prefsPath = prefs ?? Path.Combine(Path.GetTempPath(), "prefs-" + Path.GetRandomFileName());
         Program.start(prefsPath, seed);
+    }
+
+    /// <summary>A tap on the bare ground: the first point from x 400 along the screen's middle line where the globe shows.</summary>
+    public static string groundTap() {
+        RaycastHit hit;
+        for (int x = 400; ; x += 7)
+            if (Physics.Raycast(Camera.main.ScreenPointToRay(new Vector3(x, 360)), out hit, 9999, 1 << 8 | 1 << 9) && hit.collider.gameObject.layer == 9)
+                return $"tap {x} 360";
     }
 
     /// <summary>Runs the commands and returns what they printed.</summary>

@@ -108,10 +108,7 @@ public class SceneComponentTests : IDisposable {
     [Fact]
     public void EffectsGrowFadeTrailSpinAndEndThemselves() {
         start();
-        RaycastHit hit;
-        int x = 400;
-        while (!(Physics.Raycast(Camera.main.ScreenPointToRay(new Vector3(x, 360)), out hit, 9999, 3 << 8) && hit.collider.gameObject.layer == 9)) x += 7;
-        Play.run($"tap {x} 360");
+        Play.run(Play.groundTap());
         var tap = GameObject.Find("TapEffect(Clone)");
         Assert.InRange(tap.transform.localScale.x, 0.5f, 0.6f);
         Play.run("wait 0.5");
