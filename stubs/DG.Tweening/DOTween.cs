@@ -56,16 +56,13 @@ namespace DG.Tweening {
 
     public static class DOTween {
         static readonly List<Tween> tweens = new List<Tween>();
-        static float lastTime;
+        static DOTween() => Hook();
+        static void Hook() { Engine.onUpdate -= Update; Engine.onUpdate += Update; }
 
         public static Tween To(Func<float> getter, Action<float> setter, float endValue, float duration) =>
             Make(null, getter, setter, endValue, duration, (a, b, k) => a + (b - a) * k);
 
         internal static Tween Make<T>(Object target, Func<T> get, Action<T> set, T end, float duration, Func<T, T, float, T> lerp) {
-            // Subscribing again each time survives an Engine.Reset that clears the event.
-            Engine.onUpdate -= Update;
-            Engine.onUpdate += Update;
-            CheckReset();
             T from = default;
             var t = new Tween { target = target, duration = duration };
             t.begin = () => from = get();
@@ -74,8 +71,8 @@ namespace DG.Tweening {
             return t;
         }
 
-        // Engine.Reset may call this; time going back (below) catches a reset otherwise.
-        public static void KillAll() { tweens.Clear(); }
+        // Engine.Reset calls this after clearing onUpdate: the tweens of the old world go, and the frame hook comes back.
+        public static void KillAll() { tweens.Clear(); Hook(); }
 
         internal static void Kill(Object target, bool complete) {
             foreach (var t in tweens.ToArray())
@@ -84,14 +81,7 @@ namespace DG.Tweening {
                 }
         }
 
-        // Simulated time going back means Engine.Reset ran: the old tweens belong to a world that is gone.
-        static void CheckReset() {
-            if (Time.time < lastTime) tweens.Clear();
-            lastTime = Time.time;
-        }
-
         static void Update() {
-            CheckReset();
             foreach (var t in tweens.ToArray()) {
                 if (!t.alive) continue;
                 if ((object)t.target != null && t.target == null) { t.alive = false; continue; }

@@ -111,9 +111,12 @@ namespace UnityEngine {
                 if (!m.started) startQueue.Add(m);
                 Call(m, Method(m.GetType(), "OnEnable"));
             } else if ((!live || !m._enabled) && m.on) {
-                m.on = false;
-                Call(m, Method(m.GetType(), "OnDisable"));
+                Disable(m);
             }
+        }
+        static void Disable(MonoBehaviour m) {
+            m.on = false;
+            Call(m, Method(m.GetType(), "OnDisable"));
         }
         static void Each(string message) {
             foreach (var m in behaviours.ToArray())
@@ -185,7 +188,7 @@ namespace UnityEngine {
             var monos = all.OfType<MonoBehaviour>().ToArray();
             foreach (var m in monos) {
                 StopCoroutines(m, c => true);
-                if (m.on) { m.on = false; Call(m, Method(m.GetType(), "OnDisable")); }
+                if (m.on) Disable(m);
             }
             foreach (var m in monos) if (m.awoken) Call(m, Method(m.GetType(), "OnDestroy"));
             foreach (var c in all) {
@@ -223,9 +226,14 @@ namespace UnityEngine {
             foreach (var g in objects.Where(g => g.transform._parent is null && !g.asset && g.sceneName == name).ToArray()) Destroy(g, 0);
             return SceneIndex(name) >= 0;
         }
-        internal static Scene ActiveScene => new Scene { name = activeScene, buildIndex = SceneIndex(activeScene) };
+        internal static Scene ActiveScene => new Scene { name = activeScene };
+        static MethodInfo[] initialisers; // the program's set does not change between Resets
         // [RuntimeInitializeOnLoadMethod] in loaded assemblies that use the stand-in; after the first scene's Awake/OnEnable.
         static void RunInitialisers() {
+            foreach (var mi in initialisers ??= FindInitialisers()) Call(null, mi);
+        }
+        static MethodInfo[] FindInitialisers() {
+            var found = new List<MethodInfo>();
             // The player loads every script assembly: the ones the loaded ones reference are loaded here too.
             var loaded = AppDomain.CurrentDomain.GetAssemblies();
             foreach (var name in loaded.SelectMany(a => a.GetReferencedAssemblies()).ToArray())
@@ -234,8 +242,9 @@ namespace UnityEngine {
                 Type[] types;
                 try { types = a.GetTypes(); } catch (ReflectionTypeLoadException e) { types = e.Types.Where(t => t != null).ToArray(); }
                 foreach (var mi in types.SelectMany(t => t.GetMethods(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)))
-                    if (mi.IsDefined(typeof(RuntimeInitializeOnLoadMethodAttribute)) && !mi.ContainsGenericParameters) Call(null, mi);
+                    if (mi.IsDefined(typeof(RuntimeInitializeOnLoadMethodAttribute)) && !mi.ContainsGenericParameters) found.Add(mi);
             }
+            return found.ToArray();
         }
     }
 }

@@ -81,7 +81,6 @@ namespace UnityEngine {
             return null;
         }
 
-        public void SendMessage(string method, SendMessageOptions options) => SendMessage(method, null, options);
         public void SendMessage(string method, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) {
             if (!activeInHierarchy) return;
             bool got = false;

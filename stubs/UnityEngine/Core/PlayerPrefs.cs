@@ -29,6 +29,9 @@ namespace UnityEngine {
         public static bool HasKey(string key) => data.ContainsKey(key);
         public static void DeleteKey(string key) => data.Remove(key);
         public static void DeleteAll() => data.Clear();
+        internal static void DeleteKeys(System.Predicate<string> which) {
+            foreach (var k in new List<string>(data.Keys)) if (which(k)) data.Remove(k);
+        }
         public static void Save() {
             if (path == null) return;
             Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(path)));

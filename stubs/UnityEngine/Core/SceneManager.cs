@@ -4,7 +4,6 @@ namespace UnityEngine.SceneManagement {
 
     public struct Scene {
         public string name { get; internal set; }
-        public int buildIndex { get; internal set; }
     }
 
     // A load completes at the end of the current frame (LoadScene between frames: at once).

@@ -15,14 +15,14 @@ namespace UnityEngine {
             typeof(Behaviour), typeof(MonoBehaviour), typeof(ScriptableObject), typeof(Transform), typeof(RectTransform) };
         static readonly Dictionary<Type, FieldInfo[]> fields = new Dictionary<Type, FieldInfo[]>();
 
-        // All fields of the stand-in's own types; only the serialised ones of the game's types.
+        // All fields of the stand-in's own types but [NonSerialized] ones; only the serialised ones of the game's types.
         internal static FieldInfo[] Fields(Type t) {
             if (fields.TryGetValue(t, out var r)) return r;
             var l = new List<FieldInfo>();
             for (var b = t; b != null && !core.Contains(b); b = b.BaseType)
                 l.AddRange(b.GetFields(BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
-                    .Where(f => b.Assembly == stubs || !f.IsInitOnly && !f.IsNotSerialized
-                        && (f.IsPublic || f.IsDefined(typeof(SerializeField))) && Ser(f.FieldType)));
+                    .Where(f => !f.IsNotSerialized && (b.Assembly == stubs || !f.IsInitOnly
+                        && (f.IsPublic || f.IsDefined(typeof(SerializeField))) && Ser(f.FieldType))));
             return fields[t] = l.ToArray();
         }
         static bool IsList(Type t) => t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>);
@@ -46,8 +46,8 @@ namespace UnityEngine {
                 else if (ft.IsClass && !typeof(Object).IsAssignableFrom(ft) && Ser(ft)) v = Create(ft);
                 else return null;
             }
-            if (v is Object || v is string || v.GetType().IsValueType) return map.TryGetValue(v, out var m) ? m : v;
             if (map.TryGetValue(v, out var done)) return done;
+            if (v is Object || v is string || v.GetType().IsValueType) return v;
             var t = v.GetType();
             if (v is Delegate d) // listeners on objects of the copy now call the copies
                 return Delegate.Combine(d.GetInvocationList().Select(x =>
@@ -79,7 +79,6 @@ namespace UnityEngine {
             var src = original is Component c ? c.gameObject : original as GameObject;
             if (!src) {
                 var o = original.CloneAsset();
-                o.destroyed = false;
                 o.name = original.name + "(Clone)";
                 return o;
             }

@@ -2,7 +2,6 @@
 namespace UnityEngine {
     public static class Time {
         public static float deltaTime { get; internal set; }
-        public static float unscaledDeltaTime { get; private set; }
         public static float time { get; private set; }
         public static float unscaledTime { get; private set; }
         public static float realtimeSinceStartup => unscaledTime;
@@ -12,13 +11,12 @@ namespace UnityEngine {
 
         internal static void Advance(float dt) {
             frameCount++;
-            unscaledDeltaTime = dt;
             unscaledTime += dt;
             deltaTime = dt * timeScale;
             time += deltaTime;
         }
         internal static void Reset() {
-            deltaTime = unscaledDeltaTime = time = unscaledTime = 0;
+            deltaTime = time = unscaledTime = 0;
             timeScale = 1;
             fixedDeltaTime = 0.02f;
             frameCount = 0;

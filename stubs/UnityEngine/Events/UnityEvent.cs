@@ -13,7 +13,6 @@ namespace UnityEngine.Events {
         static readonly ConditionalWeakTable<UnityEventBase, List<Delegate>> calls = new ConditionalWeakTable<UnityEventBase, List<Delegate>>();
         List<Delegate> L => calls.GetOrCreateValue(this);
         protected void Add(Delegate d) => L.Add(d);
-        protected void Remove(Delegate d) => L.Remove(d);
         protected Delegate[] Calls => L.ToArray();
         public void RemoveAllListeners() => L.Clear();
     }
@@ -21,14 +20,12 @@ namespace UnityEngine.Events {
     [Serializable]
     public class UnityEvent : UnityEventBase {
         public void AddListener(UnityAction call) => Add(call);
-        public void RemoveListener(UnityAction call) => Remove(call);
         public void Invoke() { foreach (UnityAction a in Calls) a(); }
     }
 
     [Serializable]
     public class UnityEvent<T0> : UnityEventBase {
         public void AddListener(UnityAction<T0> call) => Add(call);
-        public void RemoveListener(UnityAction<T0> call) => Remove(call);
         public void Invoke(T0 arg0) { foreach (UnityAction<T0> a in Calls) a(arg0); }
     }
 }

@@ -13,8 +13,9 @@ namespace UnityEngine {
         // First enabled camera tagged MainCamera on an active object.
         public static Camera main {
             get {
-                foreach (var c in FindObjectsOfType<Camera>())
-                    if (c.enabled && c.gameObject.activeInHierarchy && c.CompareTag("MainCamera")) return c;
+                foreach (var g in Engine.objects)
+                    if (g.CompareTag("MainCamera") && g.Live)
+                        foreach (var c in g.components) if (c is Camera cam && cam.enabled) return cam;
                 return null;
             }
         }

@@ -17,7 +17,6 @@ namespace UnityEngine {
 
     public abstract class Collider : Component {
         public bool enabled { get; set; } = true;
-        internal bool Live => enabled && gameObject.activeInHierarchy;
         // Distance along the ray to the surface when entering from outside, with the surface normal there.
         internal abstract bool Cast(Ray ray, out float distance, out Vector3 normal);
         // Distance from p to the shape (0 inside).
@@ -42,7 +41,7 @@ namespace UnityEngine {
     public static class Physics {
         static IEnumerable<Collider> Live(int mask) {
             foreach (var c in Object.FindObjectsOfType<Collider>())
-                if (c.Live && (mask & (1 << c.gameObject.layer)) != 0) yield return c;
+                if (c.enabled && (mask & (1 << c.gameObject.layer)) != 0) yield return c;
         }
         public static bool Raycast(Ray ray, out RaycastHit hit, float maxDistance, int layerMask) {
             hit = default;
@@ -66,14 +65,14 @@ namespace UnityEngine {
         public float mass = 1;
         public bool useGravity = true;
         public Vector3 velocity;
-        static readonly HashSet<Rigidbody> hooked = new HashSet<Rigidbody>(ReferenceEqualityComparer.Instance); // static: Instantiate copies every field
+        [NonSerialized] bool hooked;
         public Vector3 position { get => transform.position; set => transform.position = value; }
         public void AddForce(Vector3 f) {
             velocity += f / mass * Time.fixedDeltaTime;
-            if (hooked.Add(this)) Engine.onUpdate += Step;
+            if (!hooked) { hooked = true; Engine.onUpdate += Step; }
         }
         void Step() {
-            if (!this) { Engine.onUpdate -= Step; hooked.Remove(this); return; }
+            if (!this) { Engine.onUpdate -= Step; return; }
             if (!gameObject.activeInHierarchy) return;
             if (useGravity) velocity.y -= 9.81f * Time.deltaTime;
             position += velocity * Time.deltaTime;

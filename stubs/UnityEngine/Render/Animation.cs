@@ -40,11 +40,6 @@ namespace UnityEngine {
             get => on && (Loops || (sp >= 0 ? time < length : time > 0));
             set { time = time; on = value; }
         }
-        internal AnimationState Own(Animation a) {
-            var s = (AnimationState)MemberwiseClone();
-            s.anim = a; s.on = false;
-            return s;
-        }
     }
 
     public sealed class Animation : Behaviour, IEnumerable {
@@ -52,26 +47,19 @@ namespace UnityEngine {
         public AnimationClip clip;
         public WrapMode wrapMode;
 
-        // After Instantiate copied the list, this copy takes its own states.
-        List<AnimationState> S {
-            get {
-                if (states.Exists(s => s.anim != this)) states = states.ConvertAll(s => s.Own(this));
-                return states;
-            }
-        }
         AnimationState Find(string name) {
-            var s = S.Find(x => x.name == name);
-            if (s == null && clip && clip.name == name) { AddClip(clip, name); s = S.Find(x => x.name == name); }
+            var s = states.Find(x => x.name == name);
+            if (s == null && clip && clip.name == name) { AddClip(clip, name); s = states[states.Count - 1]; }
             return s;
         }
         public AnimationState this[string name] => Find(name);
-        public IEnumerator GetEnumerator() => S.ToArray().GetEnumerator();
+        public IEnumerator GetEnumerator() => states.ToArray().GetEnumerator();
 
         public void AddClip(AnimationClip clip, string newName) {
-            S.RemoveAll(s => s.name == newName);
+            states.RemoveAll(s => s.name == newName);
             states.Add(new AnimationState { anim = this, clip = clip, name = newName, wrapMode = clip.wrapMode });
         }
-        public void RemoveClip(AnimationClip clip) => S.RemoveAll(s => s.clip == clip);
+        public void RemoveClip(AnimationClip clip) => states.RemoveAll(s => s.clip == clip);
         public AnimationClip GetClip(string name) => Find(name)?.clip;
 
         public bool Play() => clip && Play(clip.name);
@@ -85,9 +73,9 @@ namespace UnityEngine {
             return true;
         }
         public void Stop() {
-            foreach (var s in S) { s.enabled = false; s.time = 0; }
+            foreach (var s in states) { s.enabled = false; s.time = 0; }
         }
-        public bool isPlaying => S.Exists(s => s.enabled);
+        public bool isPlaying => states.Exists(s => s.enabled);
         public bool IsPlaying(string name) => Find(name)?.enabled == true;
     }
 }

@@ -95,10 +95,9 @@ namespace UnityEngine {
 
     public struct BoneWeight {
         public int boneIndex0;
-        public float weight0;
     }
 
-    // Arrays are copied in and out, as in Unity; Instantiate deep-copies them.
+    // Arrays are copied in and out, as in Unity, so the mesh never changes them in place and its copies may share them.
     public sealed class Mesh : Object {
         Vector3[] v = new Vector3[0], n = new Vector3[0];
         Vector2[] u = new Vector2[0];
@@ -114,12 +113,7 @@ namespace UnityEngine {
         public Bounds bounds { get; set; }
 
         internal void CopyFrom(Mesh s) {
-            v = C(s.v); n = C(s.n); u = C(s.u); t = C(s.t); w = C(s.w); bounds = s.bounds;
-        }
-        protected override Object Clone() {
-            var m = (Mesh)base.Clone();
-            m.CopyFrom(this);
-            return m;
+            v = s.v; n = s.n; u = s.u; t = s.t; w = s.w; bounds = s.bounds;
         }
         public void Clear() { v = n = new Vector3[0]; u = new Vector2[0]; t = new int[0]; w = new BoneWeight[0]; bounds = default; }
         public void MarkDynamic() { }

@@ -7,23 +7,24 @@ namespace UnityEngine {
     public sealed class AudioSource : Behaviour {
         public AudioClip clip;
         public float volume = 1;
-        public bool loop, mute;
+        public bool loop;
         bool on;
         float t, t0, p = 1, shotEnd = float.MinValue;
         static float Now => Time.unscaledTime;
         float Length => clip ? clip.length : 0;
+        float Raw => t + (Now - t0) * p;
 
         public float pitch { get => p; set { time = time; p = value; } }
         public float time {
             get {
                 if (!on) return t;
-                float x = t + (Now - t0) * p;
+                float x = Raw;
                 return Length <= 0 ? 0 : loop ? x % Length : Mathf.Min(x, Length);
             }
             set { t = value; t0 = Now; }
         }
         public bool isPlaying =>
-            isActiveAndEnabled && (on && clip && (loop || t + (Now - t0) * p < Length) || Now < shotEnd);
+            isActiveAndEnabled && (on && clip && (loop || Raw < Length) || Now < shotEnd);
 
         public void Play() { time = 0; on = true; }
         public void Stop() { on = false; t = 0; shotEnd = float.MinValue; }

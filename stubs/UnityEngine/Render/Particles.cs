@@ -18,7 +18,7 @@ namespace UnityEngine {
         }
         public struct MainModule {
             internal ParticleSystem s;
-            public MinMaxCurve startSize { get => s.startSize; set => s.startSize = value.constant; }
+            public MinMaxCurve startSize => s.startSize;
         }
 
         List<Particle> particles = new List<Particle>();

@@ -6,7 +6,6 @@ using UnityEngine.EventSystems;
 namespace UnityEngine.UI {
     public class Graphic : UIBehaviour {
         public Color color = Color.white;
-        public bool raycastTarget = true;
         public CanvasRenderer canvasRenderer {
             get { var c = GetComponent<CanvasRenderer>(); return c ? c : gameObject.AddComponent<CanvasRenderer>(); }
         }
@@ -103,7 +102,6 @@ namespace UnityEngine {
         bool unscaled;
         float Now => unscaled ? Time.unscaledTime : Time.time;
         public float GetAlpha() => length <= 0 ? to : Mathf.Lerp(from, to, (Now - start) / length);
-        public void SetAlpha(float alpha) { from = to = alpha; length = 0; }
         internal void Fade(float alpha, float duration, bool ignoreTimeScale) {
             from = GetAlpha(); to = alpha; length = duration; unscaled = ignoreTimeScale; start = Now;
         }
