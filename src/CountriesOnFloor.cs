@@ -53,7 +53,7 @@ public class CountriesOnFloor : MonoBehaviour
                 bool exit = false;
                 foreach (var item in countrys)
                 {
-                    if (Vector3.Distance(position, item.transform.position) < radius)
+                    if (Vector3.Distance(transform.TransformPoint(position), item.transform.position) < radius)
                     {
                         exit = true;
                         break;

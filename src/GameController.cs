@@ -423,7 +423,7 @@ public class GameController : MonoBehaviour {
 				repel.data = currentCrisis;
 				repel.relative = currentCrisis.source;
 			} else if (currentCrisis.crisisType == CrisisData.CrisisType.CountryAction) {
-				// With no ball given, an Object crisis picks a random innocent country; if none is
+				// With no ball given, a CountryAction crisis picks a random innocent country; if none is
 				// left it spawns nothing, though the tutorial check below still runs.
 				if (ball == null) {
 					List<CountryBall> list = CountryBall.getInnocentList ();

@@ -70,9 +70,9 @@ public class MenuController : MonoBehaviour
     
     public void onClearTap()
     {
-        // Deletes every saved preference and reloads the first scene so all state is read again
-        // from defaults.
-        PlayerPrefs.DeleteAll();
+        // Deletes every saved preference, resets the loaded data to its defaults and reloads the
+        // first scene.
+        MainData.cleanPlayerPrefs();
         SceneManager.LoadScene(0);
     }
 

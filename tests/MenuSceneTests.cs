@@ -62,11 +62,22 @@ public class MenuSceneTests {
     }
 
     [Fact]
-    public void ClearDataWipesPrefsAndReloadsTheFirstScene() {
-        menu(() => MainData.earnCoin(50));
+    public void ClearDataResetsTheDataAndReloadsTheFirstScene() {
+        menu(() => {
+            MainData.earnCoin(50);
+            MainData.unlockAllCountrys();
+            for (int i = 0; i < 3; i++) MainData.RegisteradMovieTimes();
+        });
         open("Settings");
-        Assert.Contains("scene: opening", Play.run("click ClearDataButton", "status"));
-        Assert.False(PlayerPrefs.HasKey("ObscuredPrefs.coins"));
+        var s = Play.run("click ClearDataButton", "status");
+        Assert.Contains("scene: opening", s);
+        Assert.Contains("coins: 300\navatar: poland\nweapons: tap, drone, minigun\nunlocked: poland\n", s);
+        Play.run("wait 14");
+        open("Shop");
+        Assert.Contains("CoinText=302 | AlertText=Some error happens. 2 coins for you.", Play.run("click AdButton", "status"));
+        PlayerPrefs.Save();
+        Play.start(Play.prefsPath);
+        Assert.Contains("coins: 302\navatar: poland\nweapons: tap, drone, minigun\nunlocked: poland\n", Play.run("scene menu", "status"));
     }
 
     [Fact]
