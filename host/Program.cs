@@ -74,7 +74,10 @@ public static class Program {
                 Engine.Frame(frameTime);
                 break;
             case "drag":
-                drag(new Vector2(float.Parse(w[1]), float.Parse(w[2])), new Vector2(float.Parse(w[3]), float.Parse(w[4])));
+                drag(move(w, 1));
+                break;
+            case "drag2":
+                drag(move(w, 1), move(w, 5));
                 break;
             case "status":
                 status(output);
@@ -107,8 +110,18 @@ public static class Program {
         Engine.Frame(frameTime);
     }
 
-    /// <summary>The game's drag area: the active object that a scene names "DragArea" (none: the pointer events go nowhere).</summary>
-    static GameObject dragArea() => GameObject.Find("DragArea");
+    /// <summary>The game's drag area: the active object that a scene names "DragArea" (none: the pointer events go nowhere).
+    /// As Unity's event system gives the pointer to the topmost UI, an active later sibling stretched over the screen (a panel) covers it.</summary>
+    static GameObject dragArea() {
+        GameObject area = GameObject.Find("DragArea");
+        if (area == null) return null;
+        Transform screen = area.transform.parent;
+        for (int i = area.transform.GetSiblingIndex() + 1; i < screen.childCount; i++) {
+            var r = screen.GetChild(i) as RectTransform;
+            if (r && r.gameObject.activeSelf && r.anchorMin.Equals(Vector2.zero) && r.anchorMax.Equals(Vector2.one)) return null;
+        }
+        return area;
+    }
 
     static void tap(Vector2 position, float seconds) {
         var data = new PointerEventData { position = position, pressPosition = position };
@@ -125,29 +138,40 @@ public static class Program {
         Engine.Frame(frameTime);
     }
 
-    static void drag(Vector2 from, Vector2 to) {
+    /// <summary>A pointer's move from X,Y to X,Y: four numbers of the command from index i.</summary>
+    static (Vector2 from, Vector2 to) move(string[] w, int i) =>
+        (new Vector2(float.Parse(w[i]), float.Parse(w[i + 1])), new Vector2(float.Parse(w[i + 2]), float.Parse(w[i + 3])));
+
+    /// <summary>Each pointer presses, drags in ten steps along its move at once with the others, and lifts.</summary>
+    static void drag(params (Vector2 from, Vector2 to)[] moves) {
         const int steps = 10;
-        var data = new PointerEventData { position = from, pressPosition = from };
-        Input.touchCount = 1;
+        var pointers = moves.Select(m => new PointerEventData { position = m.from, pressPosition = m.from }).ToArray();
+        Input.touchCount = moves.Length;
         Input.SetMouseButton(0, true);
-        Input.mousePosition = from;
-        PointerEvents.Send(dragArea(), EventTriggerType.PointerDown, data);
+        Input.mousePosition = moves[0].from;
+        foreach (var data in pointers) PointerEvents.Send(dragArea(), EventTriggerType.PointerDown, data);
         Engine.Frame(frameTime);
-        data.dragging = true;
-        PointerEvents.Send(dragArea(), EventTriggerType.BeginDrag, data);
+        foreach (var data in pointers) {
+            data.dragging = true;
+            PointerEvents.Send(dragArea(), EventTriggerType.BeginDrag, data);
+        }
         for (int i = 1; i <= steps; i++) {
-            Vector2 next = Vector2.Lerp(from, to, i / (float)steps);
-            data.delta = next - data.position;
-            data.position = next;
-            Input.mousePosition = next;
-            PointerEvents.Send(dragArea(), EventTriggerType.Drag, data);
+            for (int j = 0; j < moves.Length; j++) {
+                Vector2 next = Vector2.Lerp(moves[j].from, moves[j].to, i / (float)steps);
+                pointers[j].delta = next - pointers[j].position;
+                pointers[j].position = next;
+                PointerEvents.Send(dragArea(), EventTriggerType.Drag, pointers[j]);
+            }
+            Input.mousePosition = pointers[0].position;
             Engine.Frame(frameTime);
         }
         Input.touchCount = 0;
         Input.SetMouseButton(0, false);
-        PointerEvents.Send(dragArea(), EventTriggerType.EndDrag, data);
-        PointerEvents.Send(dragArea(), EventTriggerType.PointerUp, data);
-        data.dragging = false;
+        foreach (var data in pointers) {
+            PointerEvents.Send(dragArea(), EventTriggerType.EndDrag, data);
+            PointerEvents.Send(dragArea(), EventTriggerType.PointerUp, data);
+            data.dragging = false;
+        }
         Engine.Frame(frameTime);
     }
 

@@ -35,6 +35,13 @@ public static partial class Scenes {
     static void buildMain() {
         T obj<T>(string n, Transform p) where T : Component => make(n, p, typeof(T)).GetComponent<T>();
         T hide<T>(T c) where T : Component { c.gameObject.SetActive(false); return c; }
+        T cover<T>(T c) where T : Component {
+            var r = (RectTransform)c.transform;
+            r.anchorMin = Vector2.zero;
+            r.anchorMax = Vector2.one;
+            r.sizeDelta = Vector2.zero;
+            return c;
+        }
         GameObject fx(string n, float life) {
             var g = asset(n);
             g.AddComponent<SelfDestruct>().life = life;
@@ -47,7 +54,7 @@ public static partial class Scenes {
             return r;
         }
 
-        // Prefabs: the country ball with its joints, clips, collider and corpse; coin; smoke.
+        // Prefabs: the country ball with its joints, clips, daily animation, collider and corpse; coin; smoke.
         var ball = asset("CountryBall");
         ball.layer = LayerMask.NameToLayer("Objects");
         var center = make("center", make("bottom", ball.transform).transform).transform;
@@ -74,6 +81,7 @@ public static partial class Scenes {
             idleAnimations = new[] { clip("idle", 2), clip("idle2", 1.5f) }, walkAnimation = clip("walk", 1),
             jumpAnimation = clip("jump", 0.6f), pressAnimation = clip("press", 0.5f), hitAnimation = clip("hit", 0.5f)
         };
+        ball.AddComponent<DailyAnimationBehaviour>().animation = clip("daily", 1.2f);
         Engine.RegisterPrefab("Prefabs/CountryBall", ball);
         Engine.RegisterPrefab("Prefabs/Smoke", fx("Smoke", 2));
         var coin = asset("Coin", typeof(Coin));
@@ -132,6 +140,17 @@ public static partial class Scenes {
         var gcGo = root("GameController");
         var gc = gcGo.AddComponent<GameController>();
         var canvas = root("Canvas", typeof(RectTransform), typeof(Canvas)).transform;
+        // The drag area lies under the rest of the screen; a panel stretched over the screen covers it.
+        var drag = ui<EventTrigger>("DragArea", canvas);
+        void on(EventTriggerType id, UnityAction<BaseEventData> a) {
+            var e = new EventTrigger.Entry { eventID = id };
+            e.callback.AddListener(a);
+            drag.triggers.Add(e);
+        }
+        on(EventTriggerType.BeginDrag, cam.onEarthDragStart);
+        on(EventTriggerType.Drag, cam.onEarthDrag);
+        on(EventTriggerType.Drag, gc.OnEarthDrag);
+        on(EventTriggerType.EndDrag, cam.onEarthDragEnd);
 
         // Weapons, in the order of their bottom buttons when all are chosen.
         var weaponRoot = root("Weapons").transform;
@@ -184,7 +203,7 @@ public static partial class Scenes {
         sat.particles = obj<ParticleSystem>("dots", sat.root.transform);
         sat.line = obj<LineRenderer>("line", sat.transform);
 
-        // The screen: HUD, panels, drag area, weapon button template.
+        // The screen: HUD, panels, weapon button template.
         var bar = ui<HappinessBar>("HappinessBar", canvas);
         bar.fill = ui<Image>("Fill", bar.transform);
         bar.reducingSign = make("Reducing", bar.transform);
@@ -192,14 +211,14 @@ public static partial class Scenes {
         bubble.text = ui<Text>("Text", bubble.transform);
         bubble.leftTail = make("LeftTail", bubble.transform);
         bubble.rightTail = make("RightTail", bubble.transform);
-        var tutor = ui<TutorialPanel>("TutorialPanel", canvas);
+        var tutor = cover(ui<TutorialPanel>("TutorialPanel", canvas));
         tutor.title = ui<Text>("Title", tutor.transform);
         tutor.image = ui<Image>("Image", tutor.transform);
         button("TutorialNext", tutor.transform, tutor.onNextTap);
         var speech = ui<CountryOnEarthTextBubble>("CountryBubble", canvas);
         speech.text = ui<Text>("Text", speech.transform);
         speech.icon = ui<RawImage>("Icon", speech.transform);
-        var pause = ui<PausePanel>("PausePanel", canvas);
+        var pause = cover(ui<PausePanel>("PausePanel", canvas));
         button("Resume", pause.transform, pause.onExitTap);
         button("PauseButton", canvas, gc.onPauseTap);
         var test = ui("TestPanel", canvas);
@@ -211,17 +230,7 @@ public static partial class Scenes {
             int n = i;
             button("spawn_" + crises[i].name, test.transform, () => gc.onTestSpawnEnemy(n));
         }
-        var drag = ui<EventTrigger>("DragArea", canvas);
-        void on(EventTriggerType id, UnityAction<BaseEventData> a) {
-            var e = new EventTrigger.Entry { eventID = id };
-            e.callback.AddListener(a);
-            drag.triggers.Add(e);
-        }
-        on(EventTriggerType.BeginDrag, cam.onEarthDragStart);
-        on(EventTriggerType.Drag, cam.onEarthDrag);
-        on(EventTriggerType.Drag, gc.OnEarthDrag);
-        on(EventTriggerType.EndDrag, cam.onEarthDragEnd);
-        var over = ui("GameOver", canvas);
+        var over = cover(ui("GameOver", canvas).transform).gameObject;
         var buttons = ui<HorizontalLayoutGroup>("WeaponButtons", canvas);
         var wb = ui<BottomWeaponButton>("WeaponButton", buttons.transform);
         wb.image1 = ui<Image>("Icon", wb.transform);

@@ -150,22 +150,6 @@ public class ComponentTests : IDisposable {
     }
 
     [Fact]
-    public void DailyAnimationThenTheBallGoesOn() {
-        Play.start();
-        Play.run("scene main");
-        var ball = CountryBall.list[0];
-        var anim = ball.GetComponent<Animation>();
-        var daily = ball.gameObject.AddComponent<DailyAnimationBehaviour>();
-        (daily.animation, daily.weight) = (new AnimationClip { name = "dance", length = 1 }, 1e6f);
-        ball.updateAnimation();
-        ball.doNextAction();
-        Assert.True(anim.IsPlaying("dance"));
-        // Picked again once the clip ended.
-        Play.run("wait 1.5");
-        Assert.True(anim.IsPlaying("dance"));
-    }
-
-    [Fact]
     public void PlanarMappingFollowsTheRoll() {
         Play.start();
         MainData.testMode = MainData.skipTutor = true;

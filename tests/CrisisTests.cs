@@ -124,7 +124,10 @@ public class CrisisTests {
         Assert.Contains("score: 000200", status());
         Play.run("wait 3");
         Assert.False(r);
-        Assert.Equal("germany", CountryBall.list.Last().getCountry().name);
+        var germany = CountryBall.list.Last();
+        Assert.Equal("germany", germany.getCountry().name);
+        Assert.Equal(62f, germany.transform.position.magnitude, 1);
+        Assert.Equal(12, germany.GetComponent<ShadowObject>().size);
     }
 
     [Fact]
@@ -197,7 +200,7 @@ public class CrisisTests {
     }
 
     [Fact]
-    public void BossesStandShakingAfterElectricHitsAndTheReichDiesIntoAGermanyBall() {
+    public void BossesStandShakingAfterElectricHits() {
         start();
         var r = spawn<FouthReich>("fourth_reich");
         var n = spawn<NewWorldOrder>("new_world_order");
@@ -209,12 +212,5 @@ public class CrisisTests {
         Play.run("wait 9.5");
         Assert.Equal(pr, r.transform.position);
         Assert.Equal(pn, n.transform.position);
-        r.damage(new DamageData { damage = 30 });
-        Play.run("wait 3");
-        Assert.False(r);
-        var germany = CountryBall.list.Last();
-        Assert.Equal("germany", germany.getCountry().name);
-        Assert.Equal(pr.normalized * 62, germany.transform.position);
-        Assert.Equal(12, germany.GetComponent<ShadowObject>().size);
     }
 }

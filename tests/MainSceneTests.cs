@@ -1,9 +1,9 @@
 // Scene "main" (issue 3): each job through the host as a player would, then the rules they rest on.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using Xunit;
 using Object = UnityEngine.Object;
 
@@ -35,9 +35,10 @@ public class MainSceneTests : IDisposable {
             Play.run(front ? $"drag {p.x:0} {p.y:0} {to.x:0} {to.y:0}" : $"drag 640 360 {to.x:0} {to.y:0}", "wait 1");
         }
     }
+    static string tapAt(Component c) => $"tap {Scenes.screenPoint(c).x:0} {Scenes.screenPoint(c).y:0}";
     static void tapOn(Component c, int times = 1) {
         bringIntoView(c);
-        for (int i = 0; i < times && c; i++) Play.run($"tap {Scenes.screenPoint(c).x:0} {Scenes.screenPoint(c).y:0}");
+        for (int i = 0; i < times && c; i++) Play.run(tapAt(c));
     }
 
     static CountryBall visibleBall() =>
@@ -165,12 +166,18 @@ public class MainSceneTests : IDisposable {
         Play.run("wait 0.2");
         Assert.Equal(MainData.GameOverType.NotEnoughPopulation, MainData.gameoverType);
         Assert.Contains("game over: Not Enough Population", Play.run("wait 1.1", "status"));
+        float h = gc.happiness;
+        Play.run(tapAt(visibleBall()));
+        Assert.Equal(h, gc.happiness);
     }
 
     [Fact]
     public void EscapeOrFocusLossPausesAndTimeStands() {
         start();
-        Assert.Contains("paused", Play.run("key Escape", "status"));
+        var ball = visibleBall();
+        // The pause panel covers the drag area: a tap on a ball under it hurts nobody.
+        Assert.Contains("paused", Play.run("key Escape", tapAt(ball), "status"));
+        Assert.Equal(10f, ball.hp);
         float t = Time.time;
         Play.run("wait 2");
         Assert.Equal(t, Time.time);
@@ -178,6 +185,8 @@ public class MainSceneTests : IDisposable {
         Assert.Equal(1f, Time.timeScale);
         Assert.Contains("paused", Play.run("focus off", "status"));
         Assert.DoesNotContain("paused", Play.run("click Resume", "status"));
+        Play.run(tapAt(ball));
+        Assert.Equal(9f, ball.hp, 0);
     }
 
     [Theory]
@@ -192,22 +201,9 @@ public class MainSceneTests : IDisposable {
         r = cam.rotation;
         Play.run("wait 1");
         Assert.True(Quaternion.Angle(r, cam.rotation) > 1);
-        var area = GameObject.Find("DragArea");
-        var a = new PointerEventData { position = new Vector2(540, 360) };
-        var b = new PointerEventData { position = new Vector2(740, 360) };
-        PointerEvents.Send(area, EventTriggerType.BeginDrag, a);
-        PointerEvents.Send(area, EventTriggerType.BeginDrag, b);
+        // Two fingers twist 30 degrees about the centre.
         Vector3 up = cam.up;
-        for (int i = 0; i < 10; i++) {
-            foreach (var p in new[] { a, b }) {
-                Vector2 next = centre + (Vector2)(Quaternion.Euler(0, 0, 3) * (p.position - centre));
-                p.delta = next - p.position;
-                p.position = next;
-            }
-            Engine.Frame();
-        }
-        PointerEvents.Send(area, EventTriggerType.EndDrag, a);
-        PointerEvents.Send(area, EventTriggerType.EndDrag, b);
+        Play.run("drag2 540 360 553 310 740 360 727 410");
         Assert.True(Vector3.Angle(up, cam.up) > 10);
         Assert.Equal(170f, cam.position.magnitude, 2);
     }
@@ -265,7 +261,7 @@ public class MainSceneTests : IDisposable {
         Assert.True(avatarPlays("keyUp"));
         var ball = visibleBall();
         Vector3 from = ball.transform.position;
-        Play.run($"tap {Scenes.screenPoint(ball).x:0} {Scenes.screenPoint(ball).y:0}");
+        Play.run(tapAt(ball));
         Assert.Equal(1, TempData.current.nukeRecord);
         Assert.True(avatarPlays("keyDown"));
         Assert.NotNull(Object.FindObjectOfType<NuclearMissile>());
@@ -296,7 +292,17 @@ public class MainSceneTests : IDisposable {
     public void BallsActHurtPlayDeadAndDieIntoACorpse() {
         start();
         var turns = CountryBall.list.Select(b => b.transform.rotation).ToArray();
-        Play.run("wait 10");
+        // Some balls play their daily animation, then go on to idle or walk.
+        Animation anim(CountryBall b) => b.GetComponent<Animation>();
+        var danced = new List<CountryBall>();
+        bool wentOn = false;
+        for (int i = 0; i < 20; i++) {
+            Play.run("wait 0.5");
+            wentOn |= danced.Any(b => new[] { "idle", "idle2", "walk" }.Any(anim(b).IsPlaying));
+            danced.AddRange(CountryBall.list.Where(b => anim(b).IsPlaying("daily")));
+        }
+        Assert.NotEmpty(danced);
+        Assert.True(wentOn);
         Assert.True(CountryBall.list.Where((b, i) => Quaternion.Angle(turns[i], b.transform.rotation) > 1).Count() > 36);
         var ball = visibleBall();
         tapOn(ball, 5);

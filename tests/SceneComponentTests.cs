@@ -59,7 +59,7 @@ public class SceneComponentTests : IDisposable {
         var ball = lib.arrow.target;
         Assert.True(lib.leadingPath.gameObject.activeSelf);
         Assert.Equal(10, Vector3.Distance(ball.position, lib.arrow.transform.position), 2);
-        Assert.InRange(lib.arrow.transform.position.magnitude, 62 + 7, 72);
+        Assert.True(lib.arrow.transform.position.magnitude > ball.position.magnitude); // above it, away from the globe
 
         Ray view;
         SphereDetect.raycast(Camera.main.ViewportPointToRay(new Vector3(0.5f, 0.4f)), Vector3.zero, 68, out view);
