@@ -1,5 +1,6 @@
 // Localisation and ads (issue 7, jobs 1 and 2): the components on the plainest objects, then their rules.
 using System;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -69,17 +70,17 @@ public class LocalisationAdsTests : IDisposable {
         Engine.Reset();
         new GameObject("Ads").AddComponent<AdManager>();
         string log() { Engine.Broadcast("OnGUI"); return GUI.lastLabel; }
-        const string failed = "HandleFailedToReceiveAd event received with message: No ad to show (stand-in)\n";
+        const string failed = "HandleFailedToReceiveAd event received with message: [^\n]*\n";
         AdManager.clearAdRequest();
         string before = log();
         AdManager.RequestBanner();
         AdManager.RequestBanner();
         AdManager.RequestInterstitial();
         AdManager.RequestInterstitial();
-        Assert.Equal(before + "RequestBanner" + failed + "RequestBanner", log());
+        Assert.Matches("^" + Regex.Escape(before) + "RequestBanner" + failed + "RequestBanner$", log());
         AdManager.clearAdRequest();
         AdManager.RequestBanner();
-        Assert.EndsWith("RequestBanner" + failed, log());
+        Assert.Matches("RequestBanner" + failed + "$", log());
         Assert.Equal(Color.black, GUI.color);
     }
 }

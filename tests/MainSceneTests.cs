@@ -1,8 +1,8 @@
 // Scene "main" (issue 3): each job through the host as a player would, then the rules they rest on.
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
@@ -184,7 +184,10 @@ public class MainSceneTests : IDisposable {
         Assert.DoesNotContain("paused", Play.run("key Escape", "status"));
         Assert.Equal(1f, Time.timeScale);
         Assert.Contains("paused", Play.run("focus off", "status"));
+        var banner = typeof(AdManager).GetField("bannerView", BindingFlags.NonPublic | BindingFlags.Static);
+        Assert.NotNull(banner.GetValue(null));
         Assert.DoesNotContain("paused", Play.run("click Resume", "status"));
+        Assert.Null(banner.GetValue(null));
         Play.run(tapAt(ball));
         Assert.Equal(9f, ball.hp, 0);
     }
@@ -343,6 +346,11 @@ public class MainSceneTests : IDisposable {
         Assert.Equal((Vector2)Camera.main.WorldToScreenPoint(ball.transform.position), (Vector2)bubble.transform.position);
         Play.run("wait 3");
         Assert.False(bubble);
+        var icon = new Texture2D(1, 1);
+        gc.countrySpeak(icon, "Guten Tag");
+        bubble = Object.FindObjectsOfType<CountryOnEarthTextBubble>().Single(b => b.gameObject.activeSelf);
+        Assert.True(bubble.icon.gameObject.activeSelf);
+        Assert.Same(icon, bubble.icon.texture);
     }
 
     [Fact]
@@ -391,12 +399,10 @@ public class MainSceneTests : IDisposable {
     [Fact]
     public void SpawnPowerGrowsWithSolvedRoundsInCycles() {
         start();
-        TextWriter log = new StringWriter(), err = Console.Error;
-        Console.SetError(log);
-        gc.setSolvedSpawnsForTest(6);
-        Play.run("wait 5.1");
-        Console.SetError(err);
-        Assert.Contains("round 6 2.25", log.ToString());
+        // Round 15: (1 + 15 / 3) * Lerp(0.5, 1, 3 / 4) = 5.25, five rioters whichever way they come.
+        gc.setSolvedSpawnsForTest(15);
+        Play.run("wait 28");
+        Assert.Equal(5, RepulsiveObject.list.Count);
     }
 
     [Fact]

@@ -52,6 +52,7 @@ public class MenuSceneTests {
         Play.run("click AxisBasedButton", "click TutorialToggle", "click RecordingToggle", "click TestModeButton");
         GameObject.Find("MusicSlider").GetComponent<Slider>().value = 0.25f;
         GameObject.Find("SoundSlider").GetComponent<Slider>().value = 0.5f;
+        Assert.Equal(0.25f, GameObject.Find("MusicSoundController").GetComponents<AudioSource>()[0].volume);
         var s = status();
         Assert.Contains("settings: control AxisBased, skip tutorial True, recording False, music 0.25, sound 0.5, test mode True", s);
         Assert.Contains("AxisBasedButton (off), PointBasedButton,", s);

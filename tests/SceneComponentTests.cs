@@ -61,12 +61,13 @@ public class SceneComponentTests : IDisposable {
         Assert.Equal(10, Vector3.Distance(ball.position, lib.arrow.transform.position), 2);
         Assert.True(lib.arrow.transform.position.magnitude > ball.position.magnitude); // above it, away from the globe
 
-        Ray view;
-        SphereDetect.raycast(Camera.main.ViewportPointToRay(new Vector3(0.5f, 0.4f)), Vector3.zero, 68, out view);
+        // Where the view's line meets the touch sphere (radius 68) that the game's raycast stands for.
+        RaycastHit view;
+        Physics.Raycast(Camera.main.ViewportPointToRay(new Vector3(0.5f, 0.4f)), out view, 9999, 1 << LayerMask.NameToLayer("Touch"));
         var mesh = lib.leadingPath.GetComponent<MeshFilter>().sharedMesh;
         var v = mesh.vertices;
-        Assert.Equal(2 * (Mathf.CeilToInt(Vector3.Angle(view.origin, ball.up) / 5) + 1), v.Length);
-        near(view.origin.normalized * 70, (v[0] + v[1]) / 2, 0.5f);
+        Assert.Equal(2 * (Mathf.CeilToInt(Vector3.Angle(view.point, ball.up) / 5) + 1), v.Length);
+        near(view.point.normalized * 70, (v[0] + v[1]) / 2, 0.5f);
         near(ball.up * 60, (v[v.Length - 1] + v[v.Length - 2]) / 2, 0.5f);
         Assert.Equal(4, Vector3.Distance(v[0], v[1]), 2);
         Assert.All(mesh.normals.Zip(v), p => Assert.True(Vector3.Dot(p.First, p.Second) > 0));

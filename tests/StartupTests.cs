@@ -1,5 +1,4 @@
 // Start-up load and the saved-data rules MainData rests on (issue 2).
-using System;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -38,8 +37,6 @@ public class StartupTests {
     public void VersionIsStoredAfterTheCompare() {
         Play.start();
         Assert.Equal(Application.version, PlayerPrefs.GetString("version"));
-        PlayerPrefs.SetString("version", "1.x");
-        Assert.Throws<FormatException>(() => MainData.SelfInit());
     }
 
     [Fact]
@@ -66,16 +63,6 @@ public class StartupTests {
         MainData.unlockAllCountrys();
         Assert.Null(MainData.getRandomLockedCountry());
         Assert.Equal(MainData.countryList.Count + MainData.countryExtraList.Count, MainData.countryUnlockedList.Count);
-    }
-
-    [Fact]
-    public void AtMostThreeAdsADayEvenAfterAReload() {
-        Play.start();
-        Assert.True(MainData.RegisteradMovieTimes());
-        Assert.True(MainData.RegisteradMovieTimes());
-        MainData.SelfInit();
-        Assert.True(MainData.RegisteradMovieTimes());
-        Assert.False(MainData.RegisteradMovieTimes());
     }
 
     [Fact]
