@@ -1,7 +1,6 @@
 // The scene builders: in code, the plainest object set each scene's scripts dereference, wired as the scene would wire it.
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
@@ -81,10 +80,5 @@ public static partial class Scenes {
     static string at(Component c) {
         Vector3 p = screenPoint(c);
         return $"{p.x:0} {p.y:0}" + (seen(c) ? "" : " (hidden)");
-    }
-
-    /// <summary>Sets a private serialised field, as a scene file would.</summary>
-    public static void set(object target, string field, object value) {
-        target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.FlattenHierarchy).SetValue(target, value);
     }
 }

@@ -35,7 +35,6 @@ public class BranchingSpline : MonoBehaviour {
         for (int guard = 0; guard < 100; guard++) {
             float l = p.spline.Length;
             if (d >= 0 && d <= l) break;
-            if (p.spline.autoClose && l > 0) { d = Mathf.Repeat(d, l); break; }
             var nodes = p.spline.SplineNodes;
             bool atEnd = d > l;
             int index = atEnd ? nodes.Length - 1 : 0;
@@ -63,8 +62,8 @@ public class BranchingSpline : MonoBehaviour {
             for (int i = 0; i < ns.Length; i++) {
                 if (s == from && i == fromIndex || (ns[i].transform.position - at).sqrMagnitude > 1e-6f) continue;
                 float start = s.NodeDistance(i);
-                if (i < ns.Length - 1 || s.autoClose) list.Add(new BranchingSplinePath { spline = s, forward = true, start = start });
-                if (i > 0 || s.autoClose) list.Add(new BranchingSplinePath { spline = s, forward = false, start = start });
+                if (i < ns.Length - 1) list.Add(new BranchingSplinePath { spline = s, forward = true, start = start });
+                if (i > 0) list.Add(new BranchingSplinePath { spline = s, forward = false, start = start });
             }
         }
         return list;

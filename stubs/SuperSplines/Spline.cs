@@ -11,11 +11,10 @@ public abstract class SplineInterpolator {
     public abstract Vector3 InterpolateVector(float t, int index, bool autoClose, Vector3[] points);
 }
 
-// Catmull-Rom tangents; at an open end the missing neighbour is the end point itself.
+// Catmull-Rom tangents; at an end the missing neighbour is the end point itself (its callers pass autoClose false).
 public class HermiteInterpolator : SplineInterpolator {
     public override Vector3 InterpolateVector(float t, int i, bool autoClose, Vector3[] p) {
-        int n = p.Length;
-        Vector3 P(int k) => p[autoClose ? (k % n + n) % n : Math.Clamp(k, 0, n - 1)];
+        Vector3 P(int k) => p[Math.Clamp(k, 0, p.Length - 1)];
         Vector3 p0 = P(i - 1), p1 = P(i), p2 = P(i + 1), p3 = P(i + 2);
         float t2 = t * t, t3 = t2 * t;
         return p1 * (2 * t3 - 3 * t2 + 1) + (p2 - p0) * (0.5f * (t3 - 2 * t2 + t))
@@ -25,19 +24,17 @@ public class HermiteInterpolator : SplineInterpolator {
 
 public class Spline : MonoBehaviour {
     public List<SplineNode> splineNodes = new List<SplineNode>();
-    public bool autoClose;
 
     const int Steps = 16; // arc-length samples per segment
     static readonly SplineInterpolator hermite = new HermiteInterpolator();
     Vector3[] pts = new Vector3[0];
     float[] len = { 0 }; // len[k]: distance at sample k (segment k / Steps)
-    bool closed;
 
     public SplineNode[] SplineNodes => splineNodes.FindAll(n => n != null).ToArray();
 
     public float Length { get { Build(); return len[len.Length - 1]; } }
 
-    int Segments => pts.Length < 2 ? 0 : closed ? pts.Length : pts.Length - 1;
+    int Segments => Math.Max(0, pts.Length - 1);
 
     public GameObject AddSplineNode() {
         var nodes = SplineNodes;
@@ -55,13 +52,13 @@ public class Spline : MonoBehaviour {
 
     public Vector3 GetPositionOnSpline(float t) {
         if (!Locate(t, out int s, out float u)) return pts.Length > 0 ? pts[0] : transform.position;
-        return hermite.InterpolateVector(u, s, closed, pts);
+        return hermite.InterpolateVector(u, s, false, pts);
     }
 
     public float GetCustomValueOnSpline(float t) {
         var nodes = SplineNodes;
         if (!Locate(t, out int s, out float u)) return nodes.Length > 0 ? nodes[0].customValue : 0;
-        return hermite.InterpolateVector(u, s, closed, Array.ConvertAll(nodes, n => new Vector3(n.customValue, 0, 0))).x;
+        return hermite.InterpolateVector(u, s, false, Array.ConvertAll(nodes, n => new Vector3(n.customValue, 0, 0))).x;
     }
 
     // Forward along the curve's tangent, up blended from the nodes' up vectors.
@@ -69,8 +66,8 @@ public class Spline : MonoBehaviour {
         var nodes = SplineNodes;
         if (!Locate(t, out int s, out float u)) return nodes.Length > 0 ? nodes[0].transform.rotation : transform.rotation;
         float a = Math.Max(0, u - 0.01f), b = Math.Min(1, u + 0.01f);
-        Vector3 tangent = hermite.InterpolateVector(b, s, closed, pts) - hermite.InterpolateVector(a, s, closed, pts);
-        Vector3 up = hermite.InterpolateVector(u, s, closed, Array.ConvertAll(nodes, n => n.transform.up));
+        Vector3 tangent = hermite.InterpolateVector(b, s, false, pts) - hermite.InterpolateVector(a, s, false, pts);
+        Vector3 up = hermite.InterpolateVector(u, s, false, Array.ConvertAll(nodes, n => n.transform.up));
         if (tangent.sqrMagnitude < 1e-12f) return nodes[s].transform.rotation;
         return Quaternion.LookRotation(tangent, up);
     }
@@ -119,20 +116,19 @@ public class Spline : MonoBehaviour {
         return true;
     }
 
-    // Rebuilds the arc-length table when a node moved, or nodes or autoClose changed.
+    // Rebuilds the arc-length table when a node moved, or nodes changed.
     void Build() {
         var nodes = SplineNodes;
-        bool same = nodes.Length == pts.Length && closed == autoClose;
+        bool same = nodes.Length == pts.Length;
         for (int i = 0; same && i < nodes.Length; i++) same = nodes[i].transform.position == pts[i];
         if (same) return;
         pts = Array.ConvertAll(nodes, n => n.transform.position);
-        closed = autoClose;
         int segs = Segments;
         len = new float[segs * Steps + 1];
         Vector3 prev = pts.Length > 0 ? pts[0] : Vector3.zero;
         for (int k = 1; k < len.Length; k++) {
             int s = (k - 1) / Steps;
-            Vector3 q = hermite.InterpolateVector((k - s * Steps) / (float)Steps, s, closed, pts);
+            Vector3 q = hermite.InterpolateVector((k - s * Steps) / (float)Steps, s, false, pts);
             len[k] = len[k - 1] + (q - prev).magnitude;
             prev = q;
         }

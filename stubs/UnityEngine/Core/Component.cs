@@ -17,7 +17,6 @@ namespace UnityEngine {
         public void SendMessage(string method, SendMessageOptions options) => gameObject.SendMessage(method, null, options);
         public void SendMessage(string method, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) =>
             gameObject.SendMessage(method, value, options);
-        public bool CompareTag(string t) => gameObject.CompareTag(t);
     }
 
     public class Behaviour : Component {
@@ -41,7 +40,6 @@ namespace UnityEngine {
         }
         public void StopCoroutine(Coroutine routine) { if (routine != null) routine.done = true; }
         public void StopCoroutine(string methodName) => Engine.StopCoroutines(this, c => c.method == methodName);
-        public void StopAllCoroutines() => Engine.StopCoroutines(this, c => true);
         public static void print(object message) => Debug.Log(message);
     }
 }

@@ -16,7 +16,6 @@ namespace UnityEngine {
         internal float seconds;
         public WaitForSeconds(float seconds) { this.seconds = seconds; }
     }
-    public sealed class WaitForEndOfFrame : YieldInstruction { }
     // A scene load in progress; it holds at 0.9 until allowSceneActivation, then completes at the end of a frame.
     public class AsyncOperation : YieldInstruction {
         public bool allowSceneActivation { get; set; } = true;

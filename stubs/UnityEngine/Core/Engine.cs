@@ -65,10 +65,9 @@ namespace UnityEngine {
             for (; fixedTime >= Time.fixedDeltaTime && Time.fixedDeltaTime > 0; fixedTime -= Time.fixedDeltaTime) Each("FixedUpdate");
             Time.deltaTime = d;
             Each("Update");
-            RunCoroutines(false);
+            RunCoroutines();
             try { onUpdate?.Invoke(); } catch (Exception e) { Report(e); }
             Each("LateUpdate");
-            RunCoroutines(true);
             for (int i = 0; i < doomed.Count; i++) {
                 var (o, at) = doomed[i];
                 if (at <= Time.time + 1e-5f) { doomed.RemoveAt(i--); Kill(o); }
@@ -162,11 +161,9 @@ namespace UnityEngine {
             c.frame = Time.frameCount;
             if (c.wait is WaitForSeconds w) c.until = Time.time + w.seconds;
         }
-        static void RunCoroutines(bool endOfFrame) {
+        static void RunCoroutines() {
             foreach (var c in coroutines.ToArray()) {
-                if (c.done) continue;
-                bool eof = c.wait is WaitForEndOfFrame;
-                if (eof ? endOfFrame : !endOfFrame && c.frame < Time.frameCount && (
+                if (!c.done && c.frame < Time.frameCount && (
                         c.wait is WaitForSeconds ? Time.time >= c.until - 1e-5f :
                         c.wait is Coroutine o ? o.done :
                         !(c.wait is AsyncOperation a) || a.isDone))

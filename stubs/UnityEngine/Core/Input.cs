@@ -4,7 +4,7 @@ using System.Collections.Generic;
 namespace UnityEngine {
     public enum KeyCode {
         None = 0, Escape = 27, Space = 32, A = 97, D = 100, S = 115, W = 119, X = 120,
-        UpArrow = 273, DownArrow = 274, Menu = 319, Mouse0 = 323, Mouse1, Mouse2
+        UpArrow = 273, DownArrow = 274, Menu = 319, Mouse0 = 323
     }
 
     public static class Input {

@@ -27,7 +27,6 @@ namespace UnityEngine {
         public static void SetFloat(string key, float value) => data[key] = "f" + value.ToString("R", inv);
         public static void SetString(string key, string value) => data[key] = "s" + value;
         public static bool HasKey(string key) => data.ContainsKey(key);
-        public static void DeleteKey(string key) => data.Remove(key);
         public static void DeleteAll() => data.Clear();
         internal static void DeleteKeys(System.Predicate<string> which) {
             foreach (var k in new List<string>(data.Keys)) if (which(k)) data.Remove(k);
