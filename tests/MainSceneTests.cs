@@ -2,7 +2,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
@@ -184,10 +183,9 @@ public class MainSceneTests : IDisposable {
         Assert.DoesNotContain("paused", Play.run("key Escape", "status"));
         Assert.Equal(1f, Time.timeScale);
         Assert.Contains("paused", Play.run("focus off", "status"));
-        var banner = typeof(AdManager).GetField("bannerView", BindingFlags.NonPublic | BindingFlags.Static);
-        Assert.NotNull(banner.GetValue(null));
+        Assert.NotNull(Play.banner());
         Assert.DoesNotContain("paused", Play.run("click Resume", "status"));
-        Assert.Null(banner.GetValue(null));
+        Assert.Null(Play.banner());
         Play.run(tapAt(ball));
         Assert.Equal(9f, ball.hp, 0);
     }

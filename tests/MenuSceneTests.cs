@@ -1,7 +1,6 @@
 // Scene "menu" (issue 5): each job through the host as a player would, then the rules they rest on.
 using System;
 using System.Linq;
-using System.Reflection;
 using CodeStage.AntiCheat.ObscuredTypes;
 using UnityEngine;
 using UnityEngine.Advertisements;
@@ -24,7 +23,7 @@ public class MenuSceneTests {
     public void PageZoomsInAndOutEscapeQuitsMusicAndBanner() {
         menu();
         Assert.Contains("music: menuMusic", status());
-        Assert.NotNull(typeof(AdManager).GetField("bannerView", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null));
+        Assert.NotNull(Play.banner());
         Assert.Contains("page: ShopPage", open("Shop"));
         Assert.Null(GameObject.Find("BaseUI"));
         Assert.Equal(1, GameObject.Find("Pages/ShopPage/UI").GetComponent<CanvasGroup>().alpha);

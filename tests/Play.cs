@@ -1,5 +1,6 @@
 // Drives the host as a player would: a fresh start on its own prefs file, then typed commands.
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -21,6 +22,9 @@ public static class Play {
             if (Physics.Raycast(Camera.main.ScreenPointToRay(new Vector3(x, 360)), out hit, 9999, 1 << 8 | 1 << 9) && hit.collider.gameObject.layer == 9)
                 return $"tap {x} 360";
     }
+
+    /// <summary>AdManager's banner, a private static field of the game's.</summary>
+    public static object banner() => typeof(AdManager).GetField("bannerView", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
 
     /// <summary>Runs the commands and returns what they printed.</summary>
     public static string run(params string[] commands) {
