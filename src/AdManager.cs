@@ -23,13 +23,14 @@ public class AdManager : MonoBehaviour
 	public static void RequestInterstitial ()
 	{
 		string adUnitId = "YOUR_INTERSTITIAL_AD_UNIT_ID";
-		// An existing interstitial is shown again without loading a new ad.
-		if (interstitial != null) {
-			interstitial.Show ();
-		} else {
+		// An interstitial is shown once its load completes, and only once: a closed or failed one
+		// is dropped, so the next request loads a new one. One still loading shows when it loads.
+		if (interstitial == null) {
 			interstitial = new InterstitialAd (adUnitId);
+			interstitial.OnAdLoaded += (sender, args) => ((InterstitialAd)sender).Show ();
+			interstitial.OnAdFailedToLoad += (sender, args) => interstitial = null;
+			interstitial.OnAdClosed += (sender, args) => interstitial = null;
 			interstitial.LoadAd (createAdRequest ());
-			interstitial.Show ();
 		}
 	}
 
@@ -45,7 +46,7 @@ public class AdManager : MonoBehaviour
 			bannerView = new BannerView (adUnitId, AdSize.SmartBanner, AdPosition.Top);
 			bannerView.OnAdLoaded += HandleAdLoaded;
 			bannerView.OnAdFailedToLoad += HandleAdFailedToLoad;
-			bannerView.OnAdLoaded += HandleAdOpened;
+			bannerView.OnAdOpening += HandleAdOpened;
 			bannerView.OnAdClosed += HandleAdClosed;
 			bannerView.OnAdLeavingApplication += HandleAdLeftApplication;
 			bannerView.LoadAd (createAdRequest ());

@@ -84,9 +84,10 @@ public class Alien : MonoBehaviour, IHittable {
             }
         }
         list.Sort((x, y) => { return ((float)x[1]).CompareTo((float)y[1]); });
-        // Picks at random from the third to sixth closest candidates, never the closest two. The
-        // list must hold at least six entries, or the index is out of range.
-        victom = (CountryBall)list[UnityEngine.Random.Range(2, 6)][0];
+        // Picks at random from the third to sixth closest candidates, never the closest two while
+        // there are more; with fewer candidates the range shrinks to the list, and with none there
+        // is no victim.
+        victom = list.Count > 0 ? (CountryBall)list[UnityEngine.Random.Range(Mathf.Min(2, list.Count - 1), Mathf.Min(6, list.Count))][0] : null;
         
         var fail = 0;
         var timer = 0f;
@@ -107,8 +108,9 @@ public class Alien : MonoBehaviour, IHittable {
             transform.rotation = globeCurrent * localCurrent;
             transform.position = globeCurrent * Vector3.up * MainData.EarthRadius;
             timer += Time.deltaTime;
-            // Contact checks run on a fixed 0.25 s tick, independent of frame rate.
-            while (timer > 0.25f) {
+            // Contact checks run on a fixed 0.25 s tick, independent of frame rate, until the chase
+            // gives up the victim.
+            while (timer > 0.25f && victom) {
                 timer -= 0.25f;
                 if (Vector3.Distance(victom.transform.position, transform.position) < 1.6f) {
                     // This country cannot be drained. Each touch does zero damage, and after nine

@@ -14,10 +14,11 @@ public class BottomWeaponButton : Button
     Vector3 imagePos;
 
     /// <summary>
-    /// Hides Button.OnEnable without calling it, so the base enable step does not run here.
+    /// Runs the base enable step first.
     /// </summary>
-    private new void OnEnable()
+    protected override void OnEnable()
     {
+        base.OnEnable();
         // The resting icon position is recorded here so the pressed 5-unit drop is applied from
         // it.
         imagePos = image1.transform.localPosition;

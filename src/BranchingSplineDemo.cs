@@ -26,7 +26,7 @@ public class BranchingSplineDemo : MonoBehaviour {
     /// Called at each junction. Picks one of the possible paths at random with equal odds.
     /// </summary>
     BranchingSplinePath JunctionController(BranchingSplineParameter currentParameter, List<BranchingSplinePath> possiblePaths) {
-        int targetChoice = (int)(UnityEngine.Random.value * possiblePaths.Count);
+        int targetChoice = UnityEngine.Random.Range(0, possiblePaths.Count);
         return possiblePaths[targetChoice];
     }
 }

@@ -75,7 +75,7 @@ public class CameraController : MonoBehaviour
 		if (MainData.controlType == MainData.ControlType.AxisBased) {
 			RaycastHit hit;
 			Quaternion touchRotation = Quaternion.identity;
-			if (Physics.Raycast (GetComponent<Camera> ().ScreenPointToRay (p.pressPosition), out hit, 9999f, 1 << LayerMask.NameToLayer ("Touch"))) {
+			if (Physics.Raycast (GetComponent<Camera> ().ScreenPointToRay (p.pressPosition), out hit, 9999f, 1 << LayerMask.NameToLayer ("BG"))) {
 
 				// Last frame's delta becomes a per-second rate. For example, 20 px on a 1080 px
 				// wide screen at 60 fps with dragSpeed 1 gives about 1.1.

@@ -199,7 +199,7 @@ public class CountryBall : CountryBallBase,IHittable
         RepulsiveObject[] repulsives = GetComponents<RepulsiveObject>();
         foreach (RepulsiveObject repulsive in repulsives)
         {
-            if (repulsive.relative is ObjectData)
+            if (repulsive.relative is ObjectData && repulsive.relative == removeData)
             {
                 Destroy(repulsive);
             }
@@ -360,10 +360,9 @@ public class CountryBall : CountryBallBase,IHittable
         while (time > 0)
         {
             time -= Time.deltaTime;
-            // Dividing the remaining angle by the remaining time spreads the turn over the jump
-            // clip; when time reaches zero or below the step becomes infinite or negative, which
-            // RotateTowards clamps or reverses on that last frame.
-            transform.rotation = Quaternion.RotateTowards(transform.rotation, target, speed / time * Time.deltaTime);
+            // Dividing the angle by the remaining time spreads the turn over the jump clip; the
+            // time is taken as at least one frame, so the last frame's step stays positive.
+            transform.rotation = Quaternion.RotateTowards(transform.rotation, target, speed / Mathf.Max(time, Time.deltaTime) * Time.deltaTime);
             yield return null;
         }
         while (GetComponent<Animation>().isPlaying)
@@ -585,7 +584,7 @@ public class CountryBall : CountryBallBase,IHittable
             {
                 if (damageData.sender == null)
                 {
-                    GameController.instance.lastCountryKillTime = Time.deltaTime;
+                    GameController.instance.lastCountryKillTime = Time.time;
                     TempData.current.innocentKillRecord++;
                 }
                 die();

@@ -12,6 +12,13 @@ public class CountryBallBackground : CountryBallBase
     public Texture faceInsert;
 
     Coroutine current;
+    Vector3 cacheScale;
+    void Awake()
+    {
+        // The scale set in the scene is read once, so each enable multiplies the country's scale
+        // by it and not by the result of the last enable.
+        cacheScale = transform.localScale;
+    }
     public void setDefaultFace(Texture texture = null)
     {
         defaultFace = texture;
@@ -19,9 +26,8 @@ public class CountryBallBackground : CountryBallBase
     void OnEnable()
     {
         init();
-        // The scale read before setCountry is multiplied back afterwards, so a scale set in the
-        // scene multiplies onto the country's scale.
-        Vector3 cacheScale = transform.localScale;
+        // The scene's scale is multiplied back after setCountry, so it multiplies onto the
+        // country's scale.
         if (country)
         {
             setCountry(country);
@@ -60,8 +66,9 @@ public class CountryBallBackground : CountryBallBase
     public void doNextAction()
     {
         resetPose();
-        // 70 percent of the time an idle clip plays, otherwise it waits 0.5 to 1.2 seconds.
-        if (Random.value < 0.7f)
+        // 70 percent of the time an idle clip plays, if there is one, otherwise it waits 0.5 to 1.2
+        // seconds.
+        if (Random.value < 0.7f && idleAnimations.Length > 0)
         {
             current = StartCoroutine("doIdle");
         }

@@ -56,6 +56,7 @@ public class CountryBallBase : MonoBehaviour {
 
 	protected CountryData data;
 	protected List<GameObject> extras = new List<GameObject>();
+	List<Material> faceMaterials = new List<Material>();
 	
 	protected ObjectData decoration;
 	protected ObjectData toolInHand;
@@ -216,6 +217,10 @@ public class CountryBallBase : MonoBehaviour {
 			Destroy(item);
 		}
 		extras.Clear();
+		// So are the face overlay materials made for them.
+		foreach (var item in faceMaterials)
+			Destroy(item);
+		faceMaterials.Clear();
 		
 		List<Material> newMats = new List<Material>();
 		newMats.Add(flagMaterial);
@@ -246,6 +251,7 @@ public class CountryBallBase : MonoBehaviour {
 				Material additionalTextureMaterial = Object.Instantiate(Resources.Load<Material>("Material/FaceAddition")) as Material;
 				additionalTextureMaterial.mainTexture = objectData.additionalTexture;
 				newMats.Add(additionalTextureMaterial);
+				faceMaterials.Add(additionalTextureMaterial);
 				defaultFace = false;
 			}
 			foreach (var addition in objectData.additions)
@@ -284,6 +290,7 @@ public class CountryBallBase : MonoBehaviour {
 			Material material = Object.Instantiate(Resources.Load<Material>("Material/FaceAddition")) as Material;
 			material.mainTexture = data.mustEquip.additionalTexture;
 			newMats.Add(material);
+			faceMaterials.Add(material);
 		}
 		
 		renderer.sharedMaterials = newMats.ToArray();

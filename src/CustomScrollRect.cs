@@ -8,7 +8,7 @@ public class CustomScrollRect : ScrollRect
 	private bool posUpdate = false;
 
 	/// <summary>
-	/// Defers content moves to Update, where the latest cached position is applied.
+	/// Defers content moves to Update, where the latest cached position is applied once.
 	/// </summary>
 	protected override void SetContentAnchoredPosition (Vector2 position)
 	{
@@ -20,6 +20,7 @@ public class CustomScrollRect : ScrollRect
 	{
 		if (posUpdate) {
 			base.SetContentAnchoredPosition (posCache);
+			posUpdate = false;
 		}
 	}
 

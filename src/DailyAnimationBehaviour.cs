@@ -26,7 +26,7 @@ public class DailyAnimationBehaviour : AdditionalAI
 	public IEnumerator doWork (CountryBall ball)
 	{
 		ball.GetComponent<Animation> ().Play (animation.name);
-		while (GetComponent<Animation> ().isPlaying) {
+		while (ball.GetComponent<Animation> ().isPlaying) {
 			yield return null;
 		}
 		ball.doNextAction ();

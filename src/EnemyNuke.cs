@@ -157,7 +157,6 @@ public class EnemyNuke : AdditionalAI {
 		}
 
 		GameController.instance.happiness -= happiness;
-		ball.doNextAction();
 	}
 
 	public void animationMessage(string msg) {

@@ -55,4 +55,14 @@ public class FlashEffect : MonoBehaviour {
         }
         renderer.sharedMaterials = list.ToArray();
 	}
+
+    // The overlay material is taken off the renderer and destroyed with the flash.
+    void OnDestroy () {
+        if (renderer) {
+            var list = new List<Material>(renderer.sharedMaterials);
+            list.Remove(material);
+            renderer.sharedMaterials = list.ToArray();
+        }
+        Destroy(material);
+    }
 }

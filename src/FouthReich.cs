@@ -90,6 +90,9 @@ public class FouthReich : CountryBallBase, IHittable {
 	
 	void Update()
 	{
+		// No contact damage once hp is gone, while the death animation plays.
+		if (getHealthRate() <= 0)
+			return;
 		foreach (var item in CountryBall.list)
 		{
 			// Contact damage is applied on every frame while a ball is within 12 units, so the

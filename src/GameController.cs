@@ -688,10 +688,9 @@ public class GameController : MonoBehaviour {
 				}
 				weight *= UnityEngine.Random.value;
 				foreach (CrisisData item in cList) {
-					// The pick subtracts a whole 1 per entry even when that entry added less than
-					// 1 to the total, so the chosen index follows list order rather than the
+					// Each entry takes off the weight it added above, so the pick follows the
 					// fractional weights.
-					weight -= 1;
+					weight -= item.level < 1.5f ? 1f : Mathf.Clamp01(spawnPower - 1.5f) * 0.5f;
 					if (weight <= 0f) {
 						currentCrisis = item;
 						break;

@@ -360,6 +360,8 @@ public class GameOverController : MonoBehaviour
 
 	public void showResult ()
 	{
+		// The cutscene is over, so the next Escape goes back to the menu.
+		current = null;
 
 		// In preview the scene was loaded on top of another one, so it unloads itself and hands
 		// control back through the fallback in place of showing results.

@@ -75,7 +75,11 @@ public partial class MainData : MonoBehaviour {
         if(!string.IsNullOrEmpty(ObscuredPrefs.GetString("adMovieTimess", string.Empty))) {
             string[] adTimeStrArray = ObscuredPrefs.GetString("adMovieTimess", string.Empty).Split('#');
             for(int i=0; i<adTimeStrArray.Length; i++) {
-                adMovieTimes.Add(System.DateTime.Parse(adTimeStrArray[i]));
+                // A time saved under another culture's date format may not parse; it is dropped.
+                System.DateTime adTime;
+                if(System.DateTime.TryParse(adTimeStrArray[i], out adTime)) {
+                    adMovieTimes.Add(adTime);
+                }
             }
         }
 
@@ -288,8 +292,10 @@ public partial class MainData : MonoBehaviour {
 
     public static void saveSelectedWeapons() {
         List<string> u_string = new List<string>();
+        // A null slot (a saved name that matched no weapon) is saved as an empty name, so it stays
+        // a slot.
         foreach(var c in weaponSelectedList) {
-            u_string.Add(c.name);
+            u_string.Add(c ? c.name : string.Empty);
         }
         string t = String.Join(",", u_string.ToArray());
         print(t);
@@ -380,7 +386,7 @@ public partial class MainData : MonoBehaviour {
 
         string[] str = new string[adMovieTimes.Count];
         for(int i = 0; i < adMovieTimes.Count; i++) {
-            // These strings must remain parseable by DateTime.Parse in SelfInit.
+            // SelfInit reads these strings back with DateTime.TryParse.
             str[i] = adMovieTimes[i].ToString();
         }
 

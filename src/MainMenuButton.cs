@@ -50,8 +50,8 @@ public class MainMenuButton : MonoBehaviour {
 			if (rect.xMax > fullRect.xMax) region.xMax = fullRect.xMax;
 
 			targetCamera.enabled = true;
-			// pixelRect is given the unclipped rect, while the aspect ratio comes from region.
-			targetCamera.pixelRect = rect;
+			// pixelRect is the visible region, and so is the aspect ratio.
+			targetCamera.pixelRect = region;
 			targetCamera.projectionMatrix = (
 				Matrix4x4.TRS(
 					new Vector3(0, ((rect.yMin - region.yMin) + (rect.yMax - region.yMax)) / region.height, 0),
@@ -66,6 +66,8 @@ public class MainMenuButton : MonoBehaviour {
 	}
 
 	void OnDrawGizmos() {
+		if (referenceCamera == null)
+			return;
 		var corners = new Vector3[4];
 		var rt = GetComponent<RectTransform>();
 		rt.GetWorldCorners(corners);

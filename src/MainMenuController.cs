@@ -132,7 +132,7 @@ public class MainMenuController : MonoBehaviour
             current.button.enabled = false;
             transitionView.targetCamera = current.button.targetCamera;
             transitionView.GetComponent<RectTransform>().position = current.button.transform.position;
-            StartCoroutine(scaleInView());
+            StartCoroutine("scaleInView");
 
             current.scene.SendMessage("onTapIn", SendMessageOptions.DontRequireReceiver);
         }
@@ -187,6 +187,8 @@ public class MainMenuController : MonoBehaviour
     {
         if (current != null)
         {
+            // A zoom-in still running is stopped, so it can't hide the menu after the scale-out.
+            StopCoroutine("scaleInView");
             StartCoroutine(scaleOutView());
             current.scene.SendMessage("onTapOut", SendMessageOptions.DontRequireReceiver);
             // Cleared straight away so a second Escape quits or does nothing rather than

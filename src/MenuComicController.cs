@@ -84,6 +84,7 @@ public class MenuComicController : MonoBehaviour
             {
                 button.GetComponentInChildren<Text>().text = string.Empty;
                 button.interactable = false;
+                root.transform.Find("lock").gameObject.SetActive(false);
             }
 
             

@@ -26,9 +26,9 @@ public class MenuController : MonoBehaviour
 
         MusicSoundController.init();
         updateButtons();
-        // Set without notify so the initial values do not pass through the listeners added next.
-        musicSlider.Set(MusicSoundController.musicVolume, false);
-        soundSlider.Set(MusicSoundController.soundVolume, false);
+        // Set before the listeners are added next, so the initial values do not pass through them.
+        musicSlider.value = MusicSoundController.musicVolume;
+        soundSlider.value = MusicSoundController.soundVolume;
         musicSlider.onValueChanged.AddListener(this.changeMusicVolume);
         soundSlider.onValueChanged.AddListener(this.changeSoundVolume);
     }

@@ -309,8 +309,10 @@ public class MenuGameController : MonoBehaviour
         tutorLibrary.bubble.gameObject.SetActive(true);
         tutorLibrary.bubble.DOScale(Vector3.one, 0.5f);
 
-        // Play is enabled before the list is filled, so a tap during afterSpeech happens while the
-        // selection still holds its earlier contents.
+        // A fresh list replaces any earlier picks with exactly the presets, before Play is enabled,
+        // so a tap during afterSpeech starts with them.
+        MainData.weaponSelectedList = new List<PlayerWeaponData>();
+        MainData.weaponSelectedList.AddRange(presetWeapons);
         playButton.interactable = true;
 
         for (int i = 0; i < afterSpeech.Length; i++)
@@ -324,11 +326,6 @@ public class MenuGameController : MonoBehaviour
             }
             yield return null;
         }
-
-
-        // A fresh list replaces any earlier picks with exactly the presets.
-        MainData.weaponSelectedList = new List<PlayerWeaponData>();
-        MainData.weaponSelectedList.AddRange(presetWeapons);
 
         tutorLibrary.root.SetActive(false);
     }

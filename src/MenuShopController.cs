@@ -160,7 +160,9 @@ public class MenuShopController : MonoBehaviour
         // Music stops while a looping draw sound plays at music volume; spawnCountry stops that
         // sound.
         MusicSoundController.playMusic(null);
-        drawSoundSource = gameObject.AddComponent<AudioSource>();
+        // One source serves every draw.
+        if (drawSoundSource == null)
+            drawSoundSource = gameObject.AddComponent<AudioSource>();
         drawSoundSource.volume = MusicSoundController.musicVolume;
         drawSoundSource.clip = drawSound;
         drawSoundSource.loop = true;

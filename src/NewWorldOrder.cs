@@ -54,6 +54,7 @@ public class NewWorldOrder : MonoBehaviour , IHittable {
 
     Quaternion leftLeverOriRot;
     Quaternion rightLeverOriRot;
+    Vector3 upperOriPos;
 
     public TinyMissile missileSource;
 
@@ -107,6 +108,7 @@ public class NewWorldOrder : MonoBehaviour , IHittable {
         rocketFire.gameObject.SetActive(false);
         leftLeverOriRot = leftLever.localRotation;
         rightLeverOriRot = rightLever.localRotation;
+        upperOriPos = upper.localPosition;
 
         doNextAction();
         GameController.instance.countrySpeak(talkIcon, "The Goyim Know.");
@@ -245,7 +247,7 @@ public class NewWorldOrder : MonoBehaviour , IHittable {
         float time = 1f;
         while (time > 0f ) {
             time -= Time.deltaTime;
-            transform.rotation = Quaternion.RotateTowards(transform.rotation,target, speed / time * Time.deltaTime);
+            transform.rotation = Quaternion.RotateTowards(transform.rotation,target, speed / Mathf.Max(time, Time.deltaTime) * Time.deltaTime);
 
             yield return null;
         }
@@ -524,14 +526,23 @@ public class NewWorldOrder : MonoBehaviour , IHittable {
 
             repulsiveObject.damage(damageData.damage);
 
-            // An electric hit cuts off the current action and any clip, starts the shock, and
-            // clears isRushing.
+            // An electric hit cuts off the current action and any clip, puts back what the action
+            // started (looping sounds, rocket flame, body pose), starts the shock, and clears
+            // isRushing.
             if (damageData.type == DamageData.DamageType.Electric) {
                 Animation anim = GetComponent<Animation>();
                 anim.Stop();
                 if (currentCoroutine != null) {
                     StopCoroutine(currentCoroutine);
                 }
+                soundLibrary.minigun.Stop();
+                soundLibrary.shift.Stop();
+                rocketFire.gameObject.SetActive(false);
+                upper.DOKill();
+                minigunBox.DOKill();
+                upper.DOLocalMove(upperOriPos, 0.2f);
+                upper.DOLocalRotate(Vector3.zero, 0.2f);
+                minigunBox.DOLocalRotate(Vector3.zero, 0.2f);
                 currentCoroutine = StartCoroutine(doShock());
                 isRushing = false;
             }

@@ -21,6 +21,10 @@ public class RealTimePlanarMapping : MonoBehaviour {
         // Marks the copy as frequently updated, since LateUpdate rewrites its UVs every frame.
         mesh.MarkDynamic();
     }
+    void OnDestroy() {
+        // The mesh copy belongs to this instance alone.
+        Destroy(mesh);
+    }
     void LateUpdate() {
         var verts = mesh.vertices;
         var uvs = mesh.uv;

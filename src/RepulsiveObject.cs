@@ -31,7 +31,8 @@ public class RepulsiveObject : MonoBehaviour {
 
     public void damage(float value) {
         hp -= value;
-        if (hp <= 0) {
+        // Only the hit that takes hp to zero pays out; later hits in the same frame find it gone.
+        if (hp <= 0 && hp + value > 0) {
             GameController.instance.score += data.score;
             GameController.instance.happiness += data.happinessEarn;
             Instantiate(Resources.Load("Prefabs/Smoke"), transform.position + transform.up * 4, Quaternion.identity);

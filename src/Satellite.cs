@@ -109,6 +109,10 @@ public class Satellite:PlayerWeapon{
 		base.deactivite();
 		StopCoroutine("startAnimation");
 		satellite.DOKill();
+		ceilRootPositive.DOKill();
+		ceilRootNegative.DOKill();
+		radarCircle.transform.DOKill();
+		radarCircle.sharedMaterial.DOKill();
 		foreach(Transform t in ceilsPositive){
 			t.DOKill();
 		}

@@ -46,15 +46,14 @@ public class ZombieBehaviour : AdditionalAI {
 			foreach (var element in list)
 				nearest.Add(new object[] { element, Vector3.Distance(element.transform.position, ball.transform.position) });
 
-			// The sort is in descending distance, but the chase target comes from list[0], not
-			// from nearest.
+			// The sort is in ascending distance, so the chase target is the nearest ball.
 			nearest.Sort(
 				delegate(object[] x, object[] y) {
-					return ((float)y[1]).CompareTo((float)x[1]);
+					return ((float)x[1]).CompareTo((float)y[1]);
 				}
 			);
 
-			return ball.StartCoroutine(doChase(ball, (CountryBall)list[0]));
+			return ball.StartCoroutine(doChase(ball, (CountryBall)nearest[0][0]));
 		}
 
 		return ball.StartCoroutine(doIdle(ball));
@@ -155,10 +154,10 @@ public class ZombieBehaviour : AdditionalAI {
 			MusicSoundController.playSound(apocalypse.attackSFX);
 
 			// The victim is infected 0.3 seconds into the bite, and is checked again because it
-			// may have been destroyed during the wait.
+			// may have been destroyed or bitten by another zombie during the wait.
 			yield return new WaitForSeconds(0.3f);
 
-			if (victom != null)
+			if (victom != null && victom.isInnocent())
 				apocalypse.createZombie(victom);
 
 			while (GetComponent<Animation>().isPlaying) {

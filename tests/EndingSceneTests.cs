@@ -35,6 +35,7 @@ public class EndingSceneTests {
         Assert.Contains("ending: " + root + ": " + second, s);
         Assert.Equal(type != MainData.GameOverType.TooDepressive, talking());
         Assert.Contains(result, Play.run("wait 20", "status"));
+        Assert.Contains("scene: menu", Play.run("key Escape", "status"));
         Assert.Empty(Engine.errors);
     }
 
@@ -46,7 +47,7 @@ public class EndingSceneTests {
         Assert.Equal(3, MainData.problemSolves);
         Assert.Equal(61.4f, MainData.gameTime, 3);
         Assert.Contains("TooDepressive", MainData.contentUnlockedList);
-        Assert.Contains(result, Play.run("wait 11", "key Escape", "status"));
+        Assert.Contains(result, Play.run("wait 11", "status"));
         Assert.Contains("scene: menu", Play.run("click BackButton", "status"));
         Assert.Equal(327, (int)MainData.coins);
         Assert.Equal(3, MainData.problemSolves);

@@ -118,5 +118,6 @@ namespace DG.Tweening {
             DOTween.Make(m, () => m.GetColor(property), c => m.SetColor(property, c), end, d, (a, b, k) => a + (b - a) * k);
 
         public static void DOKill(this Transform t, bool complete = false) { DOTween.Kill(t, complete); }
+        public static void DOKill(this Material m, bool complete = false) { DOTween.Kill(m, complete); }
     }
 }

@@ -19,7 +19,7 @@ namespace GoogleMobileAds.Api {
     }
 
     public class BannerView {
-        public event EventHandler<EventArgs> OnAdLoaded, OnAdClosed, OnAdLeavingApplication;
+        public event EventHandler<EventArgs> OnAdLoaded, OnAdOpening, OnAdClosed, OnAdLeavingApplication;
         public event EventHandler<AdFailedToLoadEventArgs> OnAdFailedToLoad;
 
         // position is the game's own AdPosition enum (src/GoogleMobileAds/Api/AdPosition.cs).
@@ -34,8 +34,15 @@ namespace GoogleMobileAds.Api {
     }
 
     public class InterstitialAd {
+        public event EventHandler<EventArgs> OnAdLoaded, OnAdClosed;
+        public event EventHandler<AdFailedToLoadEventArgs> OnAdFailedToLoad;
+
         public InterstitialAd(string adUnitId) { }
-        public void LoadAd(AdRequest request) { }
+
+        public void LoadAd(AdRequest request) {
+            OnAdFailedToLoad?.Invoke(this, new AdFailedToLoadEventArgs { Message = "No ad to show (stand-in)" });
+        }
+
         public void Show() { }
     }
 }

@@ -32,6 +32,8 @@ namespace UnityEngine.UI {
     public class Selectable : UIBehaviour {
         public bool interactable = true;
         public bool IsInteractable() => interactable;
+        // Unity registers the selectable for navigation here; nothing navigates in the stand-in.
+        protected virtual void OnEnable() { }
     }
 
     public class Button : Selectable, IPointerClickHandler {
@@ -62,7 +64,7 @@ namespace UnityEngine.UI {
         public bool wholeNumbers;
         [SerializeField] float m_Value;
         public float value { get => m_Value; set => Set(value, true); }
-        public void Set(float input, bool sendCallback) {
+        protected virtual void Set(float input, bool sendCallback) {
             float v = Mathf.Clamp(input, minValue, maxValue);
             if (wholeNumbers) v = (float)Math.Round(v);
             if (m_Value == v) return;
