@@ -175,5 +175,14 @@ public class ComponentTests : IDisposable {
         Assert.True(un.IsPlaying("haircut"));
         Play.run("wait 1");
         Assert.True(un.IsPlaying("idle"));
+        // A micronation ball keeps its size each time it is enabled again.
+        var ball = un.GetComponent<CountryBallBackground>();
+        ball.country = MainData.countrySearchList["sealand"];
+        ball.gameObject.SetActive(false);
+        ball.gameObject.SetActive(true);
+        var size = ball.transform.localScale;
+        ball.gameObject.SetActive(false);
+        ball.gameObject.SetActive(true);
+        Assert.Equal(size, ball.transform.localScale);
     }
 }

@@ -318,6 +318,17 @@ public class MainSceneTests : IDisposable {
         Assert.NotNull(GameObject.Find("Smoke(Clone)"));
         Assert.NotNull(Object.FindObjectOfType<Corpse>());
         Assert.Equal(1, TempData.current.innocentKillRecord);
+        Assert.InRange(gc.lastCountryKillTime, Time.time - 1, Time.time);
+        // A daily animation on a child of the ball plays on the ball's own Animation.
+        var other = CountryBall.list[0];
+        var mod = new GameObject("mod").AddComponent<DailyAnimationBehaviour>();
+        mod.transform.SetParent(other.transform);
+        mod.animation = other.GetComponent<DailyAnimationBehaviour>().animation;
+        mod.weight = 1000;
+        for (int i = 0; i < 40 && !anim(other).IsPlaying("daily"); i++) Play.run("wait 0.25");
+        var dancing = other.currentCoroutine;
+        Play.run("wait 2");
+        Assert.NotEqual(dancing, other.currentCoroutine);
     }
 
     [Fact]
@@ -386,7 +397,7 @@ public class MainSceneTests : IDisposable {
         var heavy = Object.Instantiate(gc.gameLibrary.crisises[0]);
         heavy.name = "heavy";
         heavy.level = 3;
-        gc.gameLibrary.crisises = new[] { gc.gameLibrary.crisises[0], heavy };
+        gc.gameLibrary.crisises = new[] { heavy, gc.gameLibrary.crisises[0] };
         for (int i = 0; i < 3; i++) {
             Play.run("wait 8");
             Assert.All(RepulsiveObject.list, r => Assert.Equal("rioter", r.data.name));

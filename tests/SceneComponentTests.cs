@@ -99,6 +99,7 @@ public class SceneComponentTests : IDisposable {
         Assert.InRange(flash.GetColor("_TintColor").a, 0.25f, 0.35f);
         Play.run("wait 0.4");
         Assert.True(flash.GetColor("_TintColor").a <= 0 && !alien.vehicle.GetComponent<FlashEffect>());
+        Assert.Single(look.sharedMaterials);
 
         alien.damage(new DamageData { damage = 20 });
         Play.run("wait 3");
