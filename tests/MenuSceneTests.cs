@@ -31,6 +31,9 @@ public class MenuSceneTests {
         Assert.NotNull(GameObject.Find("BaseUI"));
         Assert.Equal(0, GameObject.Find("Pages/ShopPage/UI").GetComponent<CanvasGroup>().alpha);
         Assert.False(Application.quitRequested);
+        // Escape during the zoom-in leaves the base menu showing.
+        Assert.Contains("page: none", Play.run("click SettingsButton", "wait 0.3", "key Escape", "wait 2", "status"));
+        Assert.NotNull(GameObject.Find("BaseUI"));
         Play.run("key Escape");
         Assert.True(Application.quitRequested);
         Assert.Empty(Engine.errors);
@@ -42,6 +45,10 @@ public class MenuSceneTests {
         float before = stage("Avatar").y;
         Play.run("drag 640 200 640 500", "wait 0.2");
         Assert.True(stage("Avatar").y > before + 1);
+        // The Achievements button now reaches below the screen: its camera draws to the visible part.
+        var button = GameObject.Find("AchievementsButton").GetComponent<MainMenuButton>();
+        Assert.True(button.getScreenRect().yMin < 0);
+        Assert.True(button.targetCamera.pixelRect.yMin >= 0 && button.targetCamera.pixelRect.yMax <= Screen.height);
     }
 
     [Fact]
@@ -230,6 +237,16 @@ public class MenuSceneTests {
         Assert.Contains("BubbleText=Keep these three", Play.run("click Slot0", "wait 2", "status"));
         Assert.Equal(3, MainData.weaponSelectedList.Count);
         Assert.Empty(Engine.errors);
+        // From other saved picks, Play tapped during the after-speech starts with the presets.
+        menu(() => {
+            MainData.weaponSelectedList = new[] { "nuke", "satellite", "tap" }.Select(n => MainData.weaponList.Find(w => w.name == n)).ToList();
+            MainData.saveSelectedWeapons();
+        });
+        open("Weapons");
+        Assert.Contains("BubbleText=Here are three", Play.run("wait 13", "status"));
+        s = Play.run("click PlayButton", "wait 1", "status");
+        Assert.Contains("scene: main", s);
+        Assert.Contains(" of tap, drone, minigun", s);
     }
 
     [Fact]

@@ -1,4 +1,6 @@
 // Start-up load and the saved-data rules MainData rests on (issue 2).
+using System;
+using System.Globalization;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -46,6 +48,25 @@ public class StartupTests {
         MainData.SelfInit();
         Assert.Equal(2, MainData.weaponSelectedList.Count);
         Assert.Null(MainData.weaponSelectedList[1]);
+        MainData.saveSelectedWeapons();
+        Assert.Equal("tap,", CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.GetString("selected_weapons"));
+        MainData.SelfInit();
+        Assert.Equal(2, MainData.weaponSelectedList.Count);
+    }
+
+    [Fact]
+    public void AdTimeInAnotherCulturesFormatIsDropped() {
+        Play.start();
+        var culture = CultureInfo.CurrentCulture;
+        try {
+            // Read as the invariant culture reads it, where a German "31.12.2026" does not parse.
+            CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
+            CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.SetString("adMovieTimess", "31.12.2026 00:00:00#" + DateTime.Now.Date.ToString());
+            MainData.SelfInit();
+        } finally {
+            CultureInfo.CurrentCulture = culture;
+        }
+        Assert.Equal(new[] { DateTime.Now.Date }, MainData.adMovieTimes);
     }
 
     [Fact]
