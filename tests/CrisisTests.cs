@@ -1,6 +1,7 @@
 // The crises of scene "main" (issue 4): each spawned from the test panel, left to harm, then beaten; then their rules.
 using System;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
@@ -59,6 +60,16 @@ public class CrisisTests {
         Assert.Contains("score: 000020", status());
         Assert.True(bomber);
         Assert.Empty(Object.FindObjectsOfType<BombVest>());
+        // A bomber that also holds a nuke: beating the nuke leaves the vest's crisis on.
+        bomber = spawn<BombVest>("bomb_vest").GetComponentInParent<CountryBall>();
+        MainData.markShownTutor("enemy_nuke");
+        typeof(GameController).GetMethod("setCrisis", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(gc, new object[] { gc.gameLibrary.crisises.Single(c => c.name == "enemy_nuke"), bomber });
+        Assert.Equal(2, bomber.GetComponents<RepulsiveObject>().Length);
+        bomber.GetComponents<RepulsiveObject>().Single(r => r.data.name == "enemy_nuke").damage(3);
+        Play.run("wait 0.1");
+        Assert.Equal("bomb_vest", Assert.Single(bomber.GetComponents<RepulsiveObject>()).data.name);
+        Assert.NotNull(bomber.GetComponentInChildren<BombVest>());
+        Assert.Null(bomber.GetComponentInChildren<EnemyNuke>());
     }
 
     [Fact]
@@ -72,7 +83,13 @@ public class CrisisTests {
         Assert.Null(holder.GetComponentInChildren<EnemyNuke>());
         Vector3 at = default;
         float before = 1;
-        waitFor(() => { if (nuke) (at, before) = (nuke.transform.position, gc.happiness); return !nuke; }, 5);
+        Coroutine act = null; // the thrower's action on the frame before the blast goes on through it
+        for (int i = 0; i < 150 && nuke; i++) {
+            (at, before, act) = (nuke.transform.position, gc.happiness, holder.currentCoroutine);
+            Play.run("wait 0.0333");
+        }
+        Assert.False(nuke);
+        Assert.Same(act, holder.currentCoroutine);
         Assert.True(before - gc.happiness > 0.04f);
         Assert.Contains(CountryBall.list, b => Vector3.Distance(b.transform.position, at) < 25 && b.hp < 6);
         var repel = spawn<EnemyNuke>("enemy_nuke").GetComponentInParent<RepulsiveObject>();
@@ -197,6 +214,14 @@ public class CrisisTests {
         Assert.True(sucked);
         Assert.Equal(72, CountryBall.list.Count);
         Assert.All(CountryBall.list, b => Assert.Equal(b.hpMax, b.hp));
+
+        start(); // fewer than six innocents: the pick shrinks to them
+        foreach (var b in CountryBall.list.Skip(2).ToArray()) Object.Destroy(b.gameObject);
+        Play.run("wait 0.1");
+        a = spawn<Alien>("alien");
+        waitFor(() => CountryBall.list.Count < 2 || CountryBall.list.Any(b => b.hp < b.hpMax), 20);
+        Assert.Empty(Engine.errors);
+        Assert.True(CountryBall.list.Count < 2 || CountryBall.list.Any(b => b.hp < b.hpMax));
     }
 
     [Fact]
@@ -205,12 +230,30 @@ public class CrisisTests {
         var r = spawn<FouthReich>("fourth_reich");
         var n = spawn<NewWorldOrder>("new_world_order");
         Play.run("wait 1");
+        void act(string name) {
+            n.StopCoroutine(n.currentCoroutine);
+            n.currentCoroutine = n.StartCoroutine(name);
+        }
+        act("doMinigun");
+        waitFor(() => n.soundLibrary.minigun.isPlaying, 2);
+        Assert.True(n.soundLibrary.minigun.isPlaying);
         var shock = new DamageData { damage = 1, type = DamageData.DamageType.Electric };
         r.damage(shock);
         n.damage(shock);
+        Assert.False(n.soundLibrary.minigun.isPlaying);
         Vector3 pr = r.transform.position, pn = n.transform.position;
         Play.run("wait 9.5");
         Assert.Equal(pr, r.transform.position);
         Assert.Equal(pn, n.transform.position);
+        act("doShift");
+        Play.run("wait 0.5");
+        Assert.True(n.soundLibrary.shift.isPlaying);
+        n.damage(shock);
+        Assert.False(n.soundLibrary.shift.isPlaying);
+        act("doRush");
+        Play.run("wait 0.7");
+        Assert.True(n.rocketFire.gameObject.activeSelf);
+        n.damage(shock);
+        Assert.False(n.rocketFire.gameObject.activeSelf);
     }
 }
