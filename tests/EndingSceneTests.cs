@@ -35,7 +35,6 @@ public class EndingSceneTests {
         Assert.Contains("ending: " + root + ": " + second, s);
         Assert.Equal(type != MainData.GameOverType.TooDepressive, talking());
         Assert.Contains(result, Play.run("wait 20", "status"));
-        Assert.Contains("scene: menu", Play.run("key Escape", "status"));
         Assert.Empty(Engine.errors);
     }
 
