@@ -1,4 +1,4 @@
-// Scene components (issue 7) on the plainest objects they read, or in the scene holding them.
+// Scene components on the plainest objects they read, or in the scene holding them.
 using System;
 using System.IO;
 using System.Linq;

@@ -1,4 +1,4 @@
-// The crises of scene "main" (issue 4): each spawned from the test panel, left to harm, then beaten; then their rules.
+// The crises of scene "main": each spawned from the test panel, left to harm, then beaten; then their rules.
 using System;
 using System.Linq;
 using System.Reflection;

@@ -1,4 +1,4 @@
-// Background crowds, date decorations and WhereMerica (issue 7, jobs 4 and 5), placed on the plainest objects.
+// Background crowds, date decorations and WhereMerica, placed on the plainest objects.
 using System;
 using System.IO;
 using System.Linq;

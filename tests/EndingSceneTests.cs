@@ -1,4 +1,4 @@
-// Scenes "gameover" and "opening" (issue 6): each job through the host as a player would, then the rules they rest on.
+// Scenes "gameover" and "opening": each job through the host as a player would, then the rules they rest on.
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;

@@ -1,4 +1,4 @@
-// Localisation and ads (issue 7, jobs 1 and 2): the components on the plainest objects, then their rules.
+// Localisation and ads: the components on the plainest objects, then their rules.
 using System;
 using System.Text.RegularExpressions;
 using UnityEngine;

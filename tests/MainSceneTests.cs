@@ -1,4 +1,4 @@
-// Scene "main" (issue 3): each job through the host as a player would, then the rules they rest on.
+// Scene "main": each job through the host as a player would, then the rules they rest on.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -11,8 +11,8 @@ public class MainSceneTests : IDisposable {
     public void Dispose() => Assert.Empty(Engine.errors);
     static readonly Vector2 centre = new Vector2(640, 360);
 
-    // A fresh start on scene main, tutorial skipped unless asked for; rounds bring only rioters (issue 4
-    // adds more crises); calm: the rioter's instruction was seen before, so nothing stops the time.
+    // A fresh start on scene main, tutorial skipped unless asked for; rounds bring only rioters (the crisis
+    // list is cut to its first); calm: the rioter's instruction was seen before, so nothing stops the time.
     static void start(Action setup = null, bool tutor = false, bool calm = true) {
         Play.start();
         MainData.skipTutor = !tutor;

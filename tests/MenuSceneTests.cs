@@ -1,4 +1,4 @@
-// Scene "menu" (issue 5): each job through the host as a player would, then the rules they rest on.
+// Scene "menu": each job through the host as a player would, then the rules they rest on.
 using System;
 using System.Linq;
 using CodeStage.AntiCheat.ObscuredTypes;

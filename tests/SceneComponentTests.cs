@@ -1,4 +1,4 @@
-// The components scene "main" holds (issue 7): sky, radar, shadows, the tutorial's path and arrow, health bars, effects.
+// The components scene "main" holds: sky, radar, shadows, the tutorial's path and arrow, health bars, effects.
 using System;
 using System.Linq;
 using UnityEngine;

@@ -1,4 +1,4 @@
-// The SuperSplines examples (issue 7, job 6): each placed on the plainest objects, driven by keys and time.
+// The SuperSplines examples: each placed on the plainest objects, driven by keys and time.
 using System;
 using System.Linq;
 using UnityEngine;

@@ -1,4 +1,4 @@
-// Start-up load and the saved-data rules MainData rests on (issue 2).
+// Start-up load and the saved-data rules MainData rests on.
 using System;
 using System.Globalization;
 using System.Linq;
