@@ -290,7 +290,7 @@ public static partial class Scenes {
         if (gc == null) return;
         var ui = gc.uiLibrary;
         o.WriteLine($"score: {ui.score.text}, happiness: {gc.happiness:0.00}, round: {gc.solvedSpawns}, balls: {CountryBall.list.Count}, coins picked: {TempData.current.coinRecord}");
-        var active = gc.weapons.FirstOrDefault(w => w.isActiviated());
+        var active = gc.weapons.FirstOrDefault(w => w.isActivated());
         o.WriteLine("weapon: " + (active ? active.data.name : "none") + " of " + string.Join(", ", Object.FindObjectsOfType<BottomWeaponButton>().Select(b => b.target.data.name)));
         o.WriteLine("crises: " + string.Join(", ", RepulsiveObject.list.Select(r => $"{r.data.name} at " + at(r))));
         var sky = Object.FindObjectOfType<SkyManager>();

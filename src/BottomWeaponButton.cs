@@ -39,8 +39,8 @@ public class BottomWeaponButton : Button
             buttonDark.fillAmount = 1 - progress;
         }
 
-        image1.transform.localPosition = imagePos + new Vector3(0, target.isActiviated() ? -5 : 0, 0);
-        buttonDark.sprite = buttonBase.sprite = target.isActiviated() ? spriteOn : spriteOff;
+        image1.transform.localPosition = imagePos + new Vector3(0, target.isActivated() ? -5 : 0, 0);
+        buttonDark.sprite = buttonBase.sprite = target.isActivated() ? spriteOn : spriteOff;
     }
 
     public override void OnPointerClick(PointerEventData eventData)

@@ -17,8 +17,8 @@ public class Drone:PlayerWeapon{
 	private Vector3 startPosition;
 	private Vector3 endPosition;
 
-	public override void activite(){
-		base.activite();
+	public override void activate(){
+		base.activate();
 		GameController.instance.gameLibrary.rightBall.doRemotePickAnimation();
 	}
 
@@ -31,7 +31,7 @@ public class Drone:PlayerWeapon{
 		}
 
 		RaycastHit hit;
-		if(_isActiviated && raycast(pointEvent.pressPosition,out hit)){
+		if(_isActivated && raycast(pointEvent.pressPosition,out hit)){
 			TempData.current.droneRecord++;
 			Drone drone = Instantiate(this);
 			drone.startPosition = drone.transform.position = Camera.main.transform.position;

@@ -756,11 +756,11 @@ public class GameController : MonoBehaviour {
 	public void switchWeapon (int index) {
 		// The old weapon is deactivated before the index changes, so at most one weapon is active.
 		if (currentWeaponIndex != -1) {
-			availableWeapons [currentWeaponIndex].deactivite ();
+			availableWeapons [currentWeaponIndex].deactivate ();
 		}
 		currentWeaponIndex = index;
 		if (currentWeaponIndex != -1) {
-			availableWeapons [currentWeaponIndex].activite ();
+			availableWeapons [currentWeaponIndex].activate ();
 		}
 	}
 

@@ -38,8 +38,8 @@ public class Minigun:PlayerWeapon{
 		uiRoot.SetActive(false);
 	}
 
-	public override void activite(){
-		base.activite();
+	public override void activate(){
+		base.activate();
 		GameController.instance.gameLibrary.leftBall.doIdleAnimation();
 		GameController.instance.gameLibrary.rightBall.doRemotePickAnimation();
 		// The rest position is captured only on the first activation, so a later activation never
@@ -55,8 +55,8 @@ public class Minigun:PlayerWeapon{
 		startSound.volume = fireSound.volume = MusicSoundController.soundVolume;
 		touchList.Clear();
 	}
-	public override void deactivite(){
-		base.deactivite();
+	public override void deactivate(){
+		base.deactivate();
 		uiRoot.SetActive(false);
 		gunTimer = 0;
 		timer = 0;
@@ -79,7 +79,7 @@ public class Minigun:PlayerWeapon{
 	float speakTime;
 
 	void Update(){
-		if(!_isActiviated){
+		if(!_isActivated){
 			return;
 		}
 

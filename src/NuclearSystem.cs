@@ -15,8 +15,8 @@ public class NuclearSystem:PlayerWeapon{
 
 	public AudioClip nukeSiren;
 
-	public override void activite(){
-		base.activite();
+	public override void activate(){
+		base.activate();
 		GameController.instance.gameLibrary.leftBall.doKeyUpAnimation();
 		GameController.instance.gameLibrary.rightBall.doKeyUpAnimation();
 	}

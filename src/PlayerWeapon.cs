@@ -2,16 +2,16 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 
 /// <summary>
-/// Base weapon. The handlers are empty so subclasses override only the events they use. activite
-/// and deactivite toggle _isActiviated, which subclasses check.
+/// Base weapon. The handlers are empty so subclasses override only the events they use. activate
+/// and deactivate toggle _isActivated, which subclasses check.
 /// </summary>
 public class PlayerWeapon:MonoBehaviour{
 	public PlayerWeaponData data;
 	public Sprite icon;
-	protected bool _isActiviated = false;
+	protected bool _isActivated = false;
 
-	public virtual void activite(){
-		_isActiviated = true;
+	public virtual void activate(){
+		_isActivated = true;
 
 		GameController.instance.gameLibrary.leftBall.doIdleAnimation();
 		GameController.instance.gameLibrary.rightBall.doIdleAnimation();
@@ -34,8 +34,8 @@ public class PlayerWeapon:MonoBehaviour{
 	public virtual void onEarthTap(BaseEventData baseEvent){
 
 	}
-	public virtual void deactivite(){
-		_isActiviated = false;
+	public virtual void deactivate(){
+		_isActivated = false;
 	}
 
 	/// <summary>
@@ -63,8 +63,8 @@ public class PlayerWeapon:MonoBehaviour{
 	public virtual float getProgress(){
 		return 1;
 	}
-	public bool isActiviated(){
-		return _isActiviated;
+	public bool isActivated(){
+		return _isActivated;
 	}
 	/// <summary>
 	/// The effect is placed at the hit point with its up along the surface normal. Its scale is

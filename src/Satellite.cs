@@ -56,10 +56,10 @@ public class Satellite:PlayerWeapon{
 		radarReady = false;
 	}
 
-	public override void activite(){
+	public override void activate(){
 		root.SetActive(true);
-		base.activite();
-		// It is started by name because deactivite stops it with StopCoroutine(string), which only
+		base.activate();
+		// It is started by name because deactivate stops it with StopCoroutine(string), which only
 		// stops coroutines started by name.
 		StartCoroutine("startAnimation");
 		// Dots stay off until the intro finishes.
@@ -105,8 +105,8 @@ public class Satellite:PlayerWeapon{
 		}
 	}
 
-	public override void deactivite(){
-		base.deactivite();
+	public override void deactivate(){
+		base.deactivate();
 		StopCoroutine("startAnimation");
 		satellite.DOKill();
 		ceilRootPositive.DOKill();

@@ -18,7 +18,7 @@ public class TapSystem:PlayerWeapon{
 
 
 		// Nothing happens while inactive.
-		if(_isActiviated){
+		if(_isActivated){
 			RaycastHit hit;
 			// 0 means no Objects hit, 1 means an object was hit, and -1 means a coin: coin sound
 			// only, with no tap sound or record.
