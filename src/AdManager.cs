@@ -9,7 +9,7 @@ using System;
 public class AdManager : MonoBehaviour
 {
 
-	private static string test = "";
+	private static string log = "";
 
 	private static BannerView bannerView;
 	private static InterstitialAd interstitial;
@@ -17,7 +17,7 @@ public class AdManager : MonoBehaviour
 	void OnGUI ()
 	{
 		GUI.color = Color.black;
-		GUI.Label (new Rect (0f, 0f, Screen.width, Screen.height), test);
+		GUI.Label (new Rect (0f, 0f, Screen.width, Screen.height), log);
 	}
 
 	public static void RequestInterstitial ()
@@ -36,7 +36,7 @@ public class AdManager : MonoBehaviour
 
 	public static void RequestBanner ()
 	{
-		test += "RequestBanner";
+		log += "RequestBanner";
 		string adUnitId = "YOUR_BANNER_AD_UNIT_ID";
 		// A banner is built, wired to the handlers and loaded only when none exists. Otherwise the
 		// existing one is shown.
@@ -77,34 +77,34 @@ public class AdManager : MonoBehaviour
 
 	public static void HandleAdLoaded (object sender, EventArgs args)
 	{
-		test += "HandleAdLoaded event received.\n";
+		log += "HandleAdLoaded event received.\n";
 	}
 
 
 	public static void HandleAdFailedToLoad (object sender, AdFailedToLoadEventArgs args)
 	{
-		test += "HandleFailedToReceiveAd event received with message: "
+		log += "HandleFailedToReceiveAd event received with message: "
 								  + args.Message + "\n";
 	}
 
 	public static void HandleAdOpened (object sender, EventArgs args)
 	{
-		test += "HandleAdOpened event received\n";
+		log += "HandleAdOpened event received\n";
 	}
 
 	static void HandleAdClosing (object sender, EventArgs args)
 	{
-		test += "HandleAdClosing event received\n";
+		log += "HandleAdClosing event received\n";
 	}
 
 	public static void HandleAdClosed (object sender, EventArgs args)
 	{
-		test += "HandleAdClosed event received\n";
+		log += "HandleAdClosed event received\n";
 	}
 
 	public static void HandleAdLeftApplication (object sender, EventArgs args)
 	{
-		test += "HandleAdLeftApplication event received\n";
+		log += "HandleAdLeftApplication event received\n";
 	}
 	#endregion
 }

@@ -76,7 +76,7 @@ public class Alien : MonoBehaviour, IHittable {
     }
     IEnumerator doHunt() {
         yield return null;
-        CountryBall victom = null;
+        CountryBall victim = null;
         var list = new List<object[]>();
         foreach (CountryBall a in CountryBall.getInnocentList()) {
             if (!badExperience.Contains(a)) {
@@ -87,15 +87,15 @@ public class Alien : MonoBehaviour, IHittable {
         // Picks at random from the third to sixth closest candidates, never the closest two while
         // there are more; with fewer candidates the range shrinks to the list, and with none there
         // is no victim.
-        victom = list.Count > 0 ? (CountryBall)list[UnityEngine.Random.Range(Mathf.Min(2, list.Count - 1), Mathf.Min(6, list.Count))][0] : null;
+        victim = list.Count > 0 ? (CountryBall)list[UnityEngine.Random.Range(Mathf.Min(2, list.Count - 1), Mathf.Min(6, list.Count))][0] : null;
         
         var fail = 0;
         var timer = 0f;
             // The chase ends when the victim is gone or no longer innocent.
-            while (victom && victom.isInnocent()) {
+            while (victim && victim.isInnocent()) {
             var globe = Quaternion.FromToRotation(Vector3.up, transform.position);
             var local = Quaternion.Inverse(globe) * transform.rotation;
-            var globe2 = Quaternion.FromToRotation(Vector3.up, victom.transform.position);
+            var globe2 = Quaternion.FromToRotation(Vector3.up, victim.transform.position);
             var temp = Quaternion.Inverse(globe) * globe2 * Vector3.up;
             temp.y = 0;
             var local2 = Quaternion.FromToRotation(Vector3.forward, temp);
@@ -110,17 +110,17 @@ public class Alien : MonoBehaviour, IHittable {
             timer += Time.deltaTime;
             // Contact checks run on a fixed 0.25 s tick, independent of frame rate, until the chase
             // gives up the victim.
-            while (timer > 0.25f && victom) {
+            while (timer > 0.25f && victim) {
                 timer -= 0.25f;
-                if (Vector3.Distance(victom.transform.position, transform.position) < 1.6f) {
+                if (Vector3.Distance(victim.transform.position, transform.position) < 1.6f) {
                     // This country cannot be drained. Each touch does zero damage, and after nine
                     // failed ticks the chase ends.
-                    if (victom.getCountry() == cannotIntoSpace) {
-                        if (!badExperience.Contains(victom)) {
+                    if (victim.getCountry() == cannotIntoSpace) {
+                        if (!badExperience.Contains(victim)) {
                             // Countries in badExperience are left out of every later hunt.
-                            badExperience.Add(victom);
+                            badExperience.Add(victim);
                         }
-                        victom.damage(new DamageData() {
+                        victim.damage(new DamageData() {
                             sender =  this,
                             damage = 0,
                             isEnemy = true,
@@ -128,10 +128,10 @@ public class Alien : MonoBehaviour, IHittable {
                         });
                         fail++;
                         if (fail > 8) {
-                            victom = null;
+                            victim = null;
                         }
                     } else {
-                        victom.damage(new DamageData() {
+                        victim.damage(new DamageData() {
                             sender = this,
                             damage = 2,
                             isEnemy = true,

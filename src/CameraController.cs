@@ -4,14 +4,14 @@ using UnityEngine.EventSystems;
 
 /// <summary>
 /// Orbits the camera around the globe at the world origin. All input builds up in
-/// positionOrientaiton, which is applied to the starting position and rotation each frame, so the
+/// positionOrientation, which is applied to the starting position and rotation each frame, so the
 /// camera stays on its orbit.
 /// </summary>
 public class CameraController : MonoBehaviour
 {
 	//設定camera之初始座標
 	private Vector3 originalPosition;
-	private Quaternion positionOrientaiton;
+	private Quaternion positionOrientation;
 	private Quaternion originalRotation;
 	public float dragSpeed = 1f;
 
@@ -32,7 +32,7 @@ public class CameraController : MonoBehaviour
 	{
 
 		originalPosition = GetComponent<Camera> ().transform.position;
-		positionOrientaiton = Quaternion.identity;
+		positionOrientation = Quaternion.identity;
 		originalRotation = GetComponent<Camera> ().transform.rotation;
 		// If sound is off at start, the roll sound stays disabled. Otherwise it starts silent and
 		// Update sets its volume.
@@ -185,11 +185,11 @@ public class CameraController : MonoBehaviour
 				}
 				// Multiplied on the right, the turn happens in the camera's own frame. The
 				// two-finger twist below multiplies on the left instead.
-				positionOrientaiton = positionOrientaiton * touchRotation;
-				transform.position = positionOrientaiton * originalPosition;
+				positionOrientation = positionOrientation * touchRotation;
+				transform.position = positionOrientation * originalPosition;
 				// Shake is applied last, so it offsets the view without entering the accumulated
 				// orientation.
-				transform.rotation = positionOrientaiton * originalRotation * Quaternion.Euler(shake);
+				transform.rotation = positionOrientation * originalRotation * Quaternion.Euler(shake);
 			} else if (touchList.Count == 2) {
 				PointerEventData p1 = touchList [0];
 				PointerEventData p2 = touchList [1];
@@ -210,16 +210,16 @@ public class CameraController : MonoBehaviour
 				}
 				Quaternion touchRotation = Quaternion.AngleAxis (-angle, transform.rotation * Quaternion.Euler (45f, 0f, 0f) * Vector3.forward);
 
-				positionOrientaiton = touchRotation * positionOrientaiton;
-				transform.position = positionOrientaiton * originalPosition;
-				transform.rotation = positionOrientaiton * originalRotation * Quaternion.Euler(shake);
+				positionOrientation = touchRotation * positionOrientation;
+				transform.position = positionOrientation * originalPosition;
+				transform.rotation = positionOrientation * originalRotation * Quaternion.Euler(shake);
 			} else {
 				Quaternion touchRotation = Quaternion.Euler (dragVelocity.y * Time.deltaTime, 
 			                                             dragVelocity.x * Time.deltaTime,
 			                                             dragVelocity.z * Time.deltaTime);
-				positionOrientaiton = positionOrientaiton * touchRotation;
-				transform.position = positionOrientaiton * originalPosition;
-				transform.rotation = positionOrientaiton * originalRotation * Quaternion.Euler(shake);
+				positionOrientation = positionOrientation * touchRotation;
+				transform.position = positionOrientation * originalPosition;
+				transform.rotation = positionOrientation * originalRotation * Quaternion.Euler(shake);
 				// Coasting loses 10% per frame, so it fades faster at higher frame rates.
 				dragVelocity *= 0.9f;
 			}
@@ -227,8 +227,8 @@ public class CameraController : MonoBehaviour
 		if (MainData.controlType == MainData.ControlType.PointBased) {
 			if (touchList.Count == 1) {
 				PointerEventData p = touchList [0];
-				Vector3 pos1 = type1GetPosition (p.position);
-				Vector3 pos2 = type1GetPosition (p.position - p.delta);
+				Vector3 pos1 = pointBasedGetPosition (p.position);
+				Vector3 pos2 = pointBasedGetPosition (p.position - p.delta);
 				// Rotation that carries the point under the finger back to where it was last
 				// frame.
 				rotateVelocity = Quaternion.FromToRotation (pos1, pos2);
@@ -236,19 +236,19 @@ public class CameraController : MonoBehaviour
 				PointerEventData p1 = touchList [0];
 				PointerEventData p2 = touchList [1];
 
-				Vector3 p1pos1 = type1GetPosition (p1.position);
-				Vector3 p1pos2 = type1GetPosition (p1.position - p1.delta);
-				Vector3 p2pos1 = type1GetPosition (p2.position);
-				Vector3 p2pos2 = type1GetPosition (p2.position - p2.delta);
+				Vector3 p1pos1 = pointBasedGetPosition (p1.position);
+				Vector3 p1pos2 = pointBasedGetPosition (p1.position - p1.delta);
+				Vector3 p2pos1 = pointBasedGetPosition (p2.position);
+				Vector3 p2pos2 = pointBasedGetPosition (p2.position - p2.delta);
 			
 				rotateVelocity = Quaternion.FromToRotation (p1pos1, p1pos2) * Quaternion.FromToRotation (p1pos1 - p2pos1, p1pos2 - p2pos2);
 			} else {
 				// Keeps 90% of last frame's spin, so a flick coasts and fades.
 				rotateVelocity = Quaternion.Lerp (Quaternion.identity, rotateVelocity, 0.9f);
 			}
-			positionOrientaiton = rotateVelocity * positionOrientaiton;
-			transform.position = positionOrientaiton * originalPosition;
-			transform.rotation = positionOrientaiton * originalRotation * Quaternion.Euler(shake);
+			positionOrientation = rotateVelocity * positionOrientation;
+			transform.position = positionOrientation * originalPosition;
+			transform.rotation = positionOrientation * originalRotation * Quaternion.Euler(shake);
 		}
 		// Shake halves each frame, for example 8, then 4, then 2.
 		shake *= 0.5f;
@@ -261,7 +261,7 @@ public class CameraController : MonoBehaviour
 	/// <summary>
 	/// Maps a screen point to its BG hit, or else to the plane through the globe's tangent point.
 	/// </summary>
-	Vector3 type1GetPosition (Vector3 screenPosition)
+	Vector3 pointBasedGetPosition (Vector3 screenPosition)
 	{
 		float h1 = Mathf.Sqrt (transform.position.magnitude * transform.position.magnitude - 4624f);
 		float ha1 = Mathf.Asin (68f / transform.position.magnitude) / Mathf.PI * 180 - Vector3.Angle (transform.forward, -transform.position);

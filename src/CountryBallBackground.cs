@@ -77,7 +77,7 @@ public class CountryBallBackground : CountryBallBase
             current = StartCoroutine("doWait");
         }
     }
-    public void doAnmation(AnimationClip clip)
+    public void playAnimation(AnimationClip clip)
     {
         if (current != null)
         {

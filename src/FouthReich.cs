@@ -139,17 +139,17 @@ public class FouthReich : CountryBallBase, IHittable {
 		list.Add(new RandomChoice() {name = "doWander", weight = 1});
 		
 		// 最大値を取得
-		float maxPermittion = 0;
+		float maxPermission = 0;
 		// Only the choices with the highest permission are kept. Every permission here is 0, so
 		// none are removed.
 		foreach (var item in list)
 		{
-			if (item.permission > maxPermittion)
-				maxPermittion = item.permission;
+			if (item.permission > maxPermission)
+				maxPermission = item.permission;
 		}
 		for (int i = 0; i < list.Count; i++)
 		{
-			if (list[i].permission != maxPermittion)
+			if (list[i].permission != maxPermission)
 			{
 				list.RemoveAt(i);
 				i--;

@@ -378,7 +378,7 @@ public class GameController : MonoBehaviour {
 		StartCoroutine ("spawnEnemies");
 	}
 
-	CountryBall gettCountryNotInView () {
+	CountryBall getCountryNotInView () {
 		return null;
 	}
 
@@ -403,15 +403,15 @@ public class GameController : MonoBehaviour {
 		}
 		if (currentCrisis != null) {
 			if (currentCrisis.crisisType == CrisisData.CrisisType.Event) {
-				GameObject prefeb = currentCrisis.source as GameObject;
-				GameObject temp = Instantiate (prefeb);
+				GameObject prefab = currentCrisis.source as GameObject;
+				GameObject temp = Instantiate (prefab);
 				temp.name = currentCrisis.name;
 				RepulsiveObject repel = temp.AddComponent<RepulsiveObject> ();
 				repel.data = currentCrisis;
 				repel.relative = currentCrisis.source;
 			} else if (currentCrisis.crisisType == CrisisData.CrisisType.Character) {
-				GameObject prefeb = currentCrisis.source as GameObject;
-				GameObject temp = Instantiate (prefeb);
+				GameObject prefab = currentCrisis.source as GameObject;
+				GameObject temp = Instantiate (prefab);
 				temp.name = currentCrisis.name;
 				// New characters spawn on the hemisphere facing the camera, tilted up to 90
 				// degrees each way from the point under the view.
@@ -600,13 +600,13 @@ public class GameController : MonoBehaviour {
 		// The cause shown is picked in order: over 0.4 happiness lost to the player's own hits in
 		// the last 30 s, then population under lowEndingCountryNumber, else depression.
 		if (happiness <= 0f || CountryBall.getInnocentList ().Count < setting.instantEndCountryNumber) {
-			float sum2 = 0f;
+			float playerDepression = 0f;
 			foreach (TempData.PlayerDepression item in TempData.current.playerDepressRecord) {
 				if (Time.time - item.time < 30f) {
-					sum2 += item.happiness;
+					playerDepression += item.happiness;
 				}
 			}
-			if (sum2 > 0.4f) {
+			if (playerDepression > 0.4f) {
 				MainData.gameoverType = MainData.GameOverType.PlayerDamageTooMuch;
 			}else if(CountryBall.getInnocentList ().Count < setting.lowEndingCountryNumber) {
 				MainData.gameoverType = MainData.GameOverType.NotEnoughPopulation;

@@ -71,7 +71,7 @@ public partial class MainData : MonoBehaviour {
 
         adMovieTimes = new List<System.DateTime>();
         // Ad view times are stored as DateTime strings joined with '#', and are written back in
-        // that form by RegisteradMovieTimes.
+        // that form by registerAdMovieTimes.
         if(!string.IsNullOrEmpty(ObscuredPrefs.GetString("adMovieTimess", string.Empty))) {
             string[] adTimeStrArray = ObscuredPrefs.GetString("adMovieTimess", string.Empty).Split('#');
             for(int i=0; i<adTimeStrArray.Length; i++) {
@@ -257,13 +257,13 @@ public partial class MainData : MonoBehaviour {
         }
         if(!contentUnlockedList.Contains(content)) {
             contentUnlockedList.Add(content);
-            List<string> u_string = new List<string>();
+            List<string> names = new List<string>();
             foreach(var c in contentUnlockedList) {
-                u_string.Add(c.ToString());
+                names.Add(c.ToString());
             }
-            string t = String.Join(",", u_string.ToArray());
-            print(t);
-            ObscuredPrefs.SetString("unlocked_contents", t);
+            string joined = String.Join(",", names.ToArray());
+            print(joined);
+            ObscuredPrefs.SetString("unlocked_contents", joined);
         }
     }
 
@@ -279,27 +279,27 @@ public partial class MainData : MonoBehaviour {
     /// reload.
     /// </summary>
     public static void saveUnlockCountry() {
-        List<string> u_string = new List<string>();
+        List<string> names = new List<string>();
         foreach(var c in countryUnlockedList) {
-            u_string.Add(c.name);
+            names.Add(c.name);
         }
-        string t = String.Join(",", u_string.ToArray());
-        print(t);
-        ObscuredPrefs.SetString("unlocked_countrys", t);
+        string joined = String.Join(",", names.ToArray());
+        print(joined);
+        ObscuredPrefs.SetString("unlocked_countrys", joined);
     }
 
 
 
     public static void saveSelectedWeapons() {
-        List<string> u_string = new List<string>();
+        List<string> names = new List<string>();
         // A null slot (a saved name that matched no weapon) is saved as an empty name, so it stays
         // a slot.
         foreach(var c in weaponSelectedList) {
-            u_string.Add(c ? c.name : string.Empty);
+            names.Add(c ? c.name : string.Empty);
         }
-        string t = String.Join(",", u_string.ToArray());
-        print(t);
-        ObscuredPrefs.SetString("selected_weapons", t);
+        string joined = String.Join(",", names.ToArray());
+        print(joined);
+        ObscuredPrefs.SetString("selected_weapons", joined);
     }
 
     /// <summary>
@@ -366,15 +366,15 @@ public partial class MainData : MonoBehaviour {
     /// Allows at most three ads per calendar day. Returns false at the cap; otherwise it records
     /// today's date (midnight, not the time) and saves.
     /// </summary>
-    public static bool RegisteradMovieTimes() {
+    public static bool registerAdMovieTimes() {
         DateTime today = System.DateTime.Now.Date;
-        int num = 0;
+        int todayCount = 0;
         for(int i=0; i<adMovieTimes.Count; i++) {
             if((today - adMovieTimes[i]).Days == 0) {
-                num++;
+                todayCount++;
             }
         }
-        if(num >= 3) {
+        if(todayCount >= 3) {
             return false;
         }
 

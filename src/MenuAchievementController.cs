@@ -17,7 +17,7 @@ public class MenuAchievementController : MonoBehaviour
         public string original = "{0}";
     }
     public Text timer;
-    private string timerOriTest;
+    private string timerOriText;
     public Text counter;
     private string counterOriText;
 
@@ -31,12 +31,12 @@ public class MenuAchievementController : MonoBehaviour
     {
         // The label text is kept as the format template, so it must contain {0} and {1}
         // placeholders or Format throws or drops values.
-        timerOriTest = timer.text;
+        timerOriText = timer.text;
         counterOriText = counter.text;
 
         // Times are stored in seconds and shown as minutes with one decimal, e.g. 150 s shows as
         // "2.5".
-        timer.text = string.Format(timerOriTest, (MainData.gameTime / 60f).ToString("0.0"), (MainData.worldPeaceTime / 60f).ToString("0.0"));
+        timer.text = string.Format(timerOriText, (MainData.gameTime / 60f).ToString("0.0"), (MainData.worldPeaceTime / 60f).ToString("0.0"));
         counter.text = string.Format(counterOriText, MainData.problemSolves.ToString(), MainData.innocentKills.ToString());
 
         foreach (var each in replaceList)

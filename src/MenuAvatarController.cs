@@ -71,7 +71,7 @@ public class MenuAvatarController : MonoBehaviour
         // The number of buttons that fit across: one button plus as many button+space steps as the
         // width minus both margins allows. Example: width 500, margin 18, button 100, space 10
         // gives floor(364/110 + 1) = 4.
-        int colomn = Mathf.FloorToInt((buttonsPanel.rect.width - margin * 2 - rt_trans.rect.width) / (rt_trans.rect.width + space) + 1);
+        int column = Mathf.FloorToInt((buttonsPanel.rect.width - margin * 2 - rt_trans.rect.width) / (rt_trans.rect.width + space) + 1);
         int row = Mathf.FloorToInt((buttonsPanel.rect.height - margin * 2 - rt_trans.rect.height) / (rt_trans.rect.height + space) + 1);
 
 
@@ -81,9 +81,9 @@ public class MenuAvatarController : MonoBehaviour
         {
             for (int y = 0; y < row; y++)
             {
-                for (int x = 0; x < colomn; x++)
+                for (int x = 0; x < column; x++)
                 {
-                    int index = x + y * colomn + page * colomn * row;
+                    int index = x + y * column + page * column * row;
                     var button = Instantiate(buttonSource);
                     buttons.Add(button);
                     button.GetComponent<RectTransform>().SetParent(buttonsPanel);
@@ -101,11 +101,11 @@ public class MenuAvatarController : MonoBehaviour
 
         for (int y = 0; y < row; y++)
         {
-            for (int x = 0; x < colomn; x++)
+            for (int x = 0; x < column; x++)
             {
-                int index = x + y * colomn + page * colomn * row;
+                int index = x + y * column + page * column * row;
                 // The button slot is local to the page, while index counts across all pages.
-                var button = buttons[x + y * colomn];
+                var button = buttons[x + y * column];
                 if (index >= countrysList.Count)
                 {
                     button.gameObject.SetActive(false);
@@ -163,12 +163,12 @@ public class MenuAvatarController : MonoBehaviour
 
         RectTransform rt_trans = buttonSource.GetComponent<RectTransform>();
 
-        int colomn = Mathf.FloorToInt((buttonsPanel.rect.width - margin * 2 - rt_trans.rect.width) / (rt_trans.rect.width + space) + 1);
+        int column = Mathf.FloorToInt((buttonsPanel.rect.width - margin * 2 - rt_trans.rect.width) / (rt_trans.rect.width + space) + 1);
         int row = Mathf.FloorToInt((buttonsPanel.rect.height - margin * 2 - rt_trans.rect.height) / (rt_trans.rect.height + space) + 1);
 
         // Moves on only when the next page would start inside the list, so there is never an empty
         // page.
-        if ((page + 1) * colomn * row < countrysList.Count)
+        if ((page + 1) * column * row < countrysList.Count)
             page++;
         updateTable();
     }
@@ -214,8 +214,8 @@ public class MenuAvatarController : MonoBehaviour
     
     private System.Collections.IEnumerator doHaircut()
     {
-        var trash = unitedNations.GetComponent<CountryBallBackground>();
-        trash.doAnmation(haircutAnimation);
+        var barber = unitedNations.GetComponent<CountryBallBackground>();
+        barber.playAnimation(haircutAnimation);
         MusicSoundController.playSound(haircutSource);
         yield return new WaitForSeconds(0.1f);
         haircutEffect.Play();

@@ -91,13 +91,13 @@ public class MenuController : MonoBehaviour
         SceneManager.LoadScene("gameover");
     }
 
-    public void changeMusicVolume(float num)
+    public void changeMusicVolume(float volume)
     {
-        MusicSoundController.musicVolume = num;
+        MusicSoundController.musicVolume = volume;
     }
 
-    public void changeSoundVolume(float num)
+    public void changeSoundVolume(float volume)
     {
-        MusicSoundController.soundVolume = num;
+        MusicSoundController.soundVolume = volume;
     }
 }

@@ -96,7 +96,7 @@ public class MenuShopController : MonoBehaviour
         options.resultCallback = onHandleShowResult;
 
         // Only counts toward a limit; when the limit is reached the player is asked to wait.
-        if (MainData.RegisteradMovieTimes())
+        if (MainData.registerAdMovieTimes())
         {
             if (Advertisement.IsReady("rewardedVideo"))
             {

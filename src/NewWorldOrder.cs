@@ -172,15 +172,15 @@ public class NewWorldOrder : MonoBehaviour , IHittable {
 
         // Only the choices with the highest permission are kept. None of these lists sets
         // permission, so all share one value and none are dropped.
-        float maxPremission = 0f;
+        float maxPermission = 0f;
         foreach (var item in randomList) {
-            if (item.permission > maxPremission) {
-                maxPremission = item.permission;
+            if (item.permission > maxPermission) {
+                maxPermission = item.permission;
             }
         }
         // i-- makes up for RemoveAt shifting the later items down, so no entry is skipped.
         for (int i = 0; i < randomList.Count; i++) {
-            if (randomList[i].permission != maxPremission) {
+            if (randomList[i].permission != maxPermission) {
                 randomList.RemoveAt(i);
                 i--;
             }
@@ -279,11 +279,11 @@ public class NewWorldOrder : MonoBehaviour , IHittable {
             controlPos = (startPos + endPos) / 2f;
             controlPos = controlPos.normalized * MainData.EarthRadius * 1.72f;
             MusicSoundController.playSound(soundLibrary.missile[Random.Range(0, soundLibrary.missile.Length)]);
-            var g = Instantiate(missileSource);
-            g.init(startPos, controlPos, endPos, 1f);
-            g.damage = 2f;
+            var missile = Instantiate(missileSource);
+            missile.init(startPos, controlPos, endPos, 1f);
+            missile.damage = 2f;
 
-            g.sender = this;
+            missile.sender = this;
 
             ParticleSystem.EmitParams p = new ParticleSystem.EmitParams();
             p.velocity = upper.forward * missileParticle.startSpeed;
@@ -563,10 +563,10 @@ public class NewWorldOrder : MonoBehaviour , IHittable {
     /// is gone.
     /// </summary>
     public float getHealthRate() {
-        var t = GetComponentInChildren<RepulsiveObject>();
-        if (t == null) {
+        var repulsiveObject = GetComponentInChildren<RepulsiveObject>();
+        if (repulsiveObject == null) {
             return 0f;
         }
-        return t.hp / t.data.hp;
+        return repulsiveObject.hp / repulsiveObject.data.hp;
     }
 }

@@ -45,11 +45,11 @@ public class NuclearSystem:PlayerWeapon{
 			if(GameController.instance.uiLibrary.upperTextBubble.isShowingText()){
 
 			}else if(UnityEngine.Random.value<0.6f){
-				string[] nuteTapTitle = new string[]{"God bless 'MERICA!","Freak Yeah!","Better dead than red","War, war never changes","For greater good","Freedom!","Democracy!","Look at the blast!","It's time to take it SERIOUS","whoa, oh, oh, oh\nI'm radioactive, radioactive","Better safe than sorry","This is crime against humanity... but for justice!","This is going to be fun!"};
-				GameController.instance.uiLibrary.upperTextBubble.showText(nuteTapTitle[UnityEngine.Random.Range(0,nuteTapTitle.Length)]);
+				string[] nukeTapTitle = new string[]{"God bless 'MERICA!","Freak Yeah!","Better dead than red","War, war never changes","For greater good","Freedom!","Democracy!","Look at the blast!","It's time to take it SERIOUS","whoa, oh, oh, oh\nI'm radioactive, radioactive","Better safe than sorry","This is crime against humanity... but for justice!","This is going to be fun!"};
+				GameController.instance.uiLibrary.upperTextBubble.showText(nukeTapTitle[UnityEngine.Random.Range(0,nukeTapTitle.Length)]);
 			}else{
-				string[] nuteTapTitle = new string[]{"We play god\nWe shouldn't PLAY GOD","What have we became?!","Oh god why?","What have we done?","Nuclear Missile Launched","I did horrible thing today","May god forgive us","Well, we have to do this..."};
-				GameController.instance.uiLibrary.upperTextBubble.showText(nuteTapTitle[UnityEngine.Random.Range(0,nuteTapTitle.Length)],true);
+				string[] nukeTapTitle = new string[]{"We play god\nWe shouldn't PLAY GOD","What have we became?!","Oh god why?","What have we done?","Nuclear Missile Launched","I did horrible thing today","May god forgive us","Well, we have to do this..."};
+				GameController.instance.uiLibrary.upperTextBubble.showText(nukeTapTitle[UnityEngine.Random.Range(0,nukeTapTitle.Length)],true);
 			}
 
 			TempData.current.nukeRecord++;

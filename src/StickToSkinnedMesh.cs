@@ -13,7 +13,7 @@ public class StickToSkinnedMesh : MonoBehaviour {
     /// One static mesh is shared by all instances as a bake buffer and is cleared after each use.
     /// </summary>
     public static Mesh mesh;
-    Vector3[] test;
+    Vector3[] bakedVertices;
     // Use this for initialization
     void Start() {
         var parent = GetComponentInParent<CountryBallBase>();
@@ -40,7 +40,7 @@ public class StickToSkinnedMesh : MonoBehaviour {
         // influence.
         var index = mesh.triangles[result.triangle * 3];
         transform.position = renderer.transform.TransformPoint(result.closestPoint);
-        test = mesh.vertices;
+        bakedVertices = mesh.vertices;
         transform.parent = renderer.bones[ball.renderer.sharedMesh.boneWeights[index].boneIndex0];
         mesh.Clear();
     }

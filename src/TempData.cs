@@ -72,22 +72,22 @@ public class TempData {
     /// twice. Reads TempData.current, which must not be null.
     /// </summary>
     public void pushValueToMain() {
-        pushValueTosave("tapUse", tapRecord);
-        pushValueTosave("droneUse", droneRecord);
-        pushValueTosave("minigunUse", minigunRecord);
-        pushValueTosave("nukeUse", nukeRecord);
-        pushValueTosave("nukeHit", nukeHitRecord);
-        pushValueTosave("taserHit", taserRecord);
-        pushValueTosave("mcFreedomSold", mcFreedomRecord);
+        pushValueToSave("tapUse", tapRecord);
+        pushValueToSave("droneUse", droneRecord);
+        pushValueToSave("minigunUse", minigunRecord);
+        pushValueToSave("nukeUse", nukeRecord);
+        pushValueToSave("nukeHit", nukeHitRecord);
+        pushValueToSave("taserHit", taserRecord);
+        pushValueToSave("mcFreedomSold", mcFreedomRecord);
         MainData.gameTime += TempData.current.timeRecord;
         MainData.worldPeaceTime += TempData.current.worldPeaceTimeRecord;
         MainData.innocentKills += TempData.current.innocentKillRecord;
         MainData.problemSolves += TempData.current.crisisFixedRecord;
     }
 
-    private void pushValueTosave(string key, int num) {
+    private void pushValueToSave(string key, int value) {
         // A missing key starts from 0.
-        ObscuredPrefs.SetInt(key, ObscuredPrefs.GetInt(key, 0) + num);
+        ObscuredPrefs.SetInt(key, ObscuredPrefs.GetInt(key, 0) + value);
     }
 
     /// <summary>

@@ -91,7 +91,7 @@ public class ZombieBehaviour : AdditionalAI {
 
 		float runDuration = 4;
 		float timer = 0;
-		CountryBall victom = null;
+		CountryBall victim = null;
 
 		while(timer < runDuration) {
 			if (target == null)
@@ -119,7 +119,7 @@ public class ZombieBehaviour : AdditionalAI {
 				// as blocking only when it is roughly ahead, with a dot product above 0.2.
 				if (Vector3.Distance(country.transform.position, transform.position) < 12) {
 					if (country.isInnocent()) {
-						victom = country;
+						victim = country;
 						break;
 					} else if (Vector3.Dot((country.transform.position - transform.position).normalized, moveDir.normalized) > 0.2f) {
 						blocked = true;
@@ -128,8 +128,8 @@ public class ZombieBehaviour : AdditionalAI {
 				}
 			}
 
-			// if victom is available, attack it
-			if (victom)
+			// if victim is available, attack it
+			if (victim)
 				break;
 
 			if (blocked)
@@ -148,8 +148,8 @@ public class ZombieBehaviour : AdditionalAI {
 			yield return null;
 		}
 		
-		if(victom) {
-			transform.rotation = Quaternion.FromToRotation(Vector3.up, ball.transform.position) * CountryBall.faceTo(transform, victom.transform);
+		if(victim) {
+			transform.rotation = Quaternion.FromToRotation(Vector3.up, ball.transform.position) * CountryBall.faceTo(transform, victim.transform);
 			anim.Play(apocalypse.biteAnimation.name);
 			MusicSoundController.playSound(apocalypse.attackSFX);
 
@@ -157,8 +157,8 @@ public class ZombieBehaviour : AdditionalAI {
 			// may have been destroyed or bitten by another zombie during the wait.
 			yield return new WaitForSeconds(0.3f);
 
-			if (victom != null && victom.isInnocent())
-				apocalypse.createZombie(victom);
+			if (victim != null && victim.isInnocent())
+				apocalypse.createZombie(victim);
 
 			while (GetComponent<Animation>().isPlaying) {
 				yield return null;

@@ -73,7 +73,7 @@ public class MenuSceneTests {
         menu(() => {
             MainData.earnCoin(50);
             MainData.unlockAllCountrys();
-            for (int i = 0; i < 3; i++) MainData.RegisteradMovieTimes();
+            for (int i = 0; i < 3; i++) MainData.registerAdMovieTimes();
         });
         open("Settings");
         var s = Play.run("click ClearDataButton", "status");
@@ -164,12 +164,12 @@ public class MenuSceneTests {
         menu(() => {
             MainData.adMovieTimes.AddRange(new[] { DateTime.Now.Date.AddDays(-1), DateTime.Now.Date.AddDays(-1) });
         });
-        Assert.True(MainData.RegisteradMovieTimes());
-        Assert.True(MainData.RegisteradMovieTimes());
+        Assert.True(MainData.registerAdMovieTimes());
+        Assert.True(MainData.registerAdMovieTimes());
         PlayerPrefs.Save();
         Play.start(Play.prefsPath);
-        Assert.True(MainData.RegisteradMovieTimes());
-        Assert.False(MainData.RegisteradMovieTimes());
+        Assert.True(MainData.registerAdMovieTimes());
+        Assert.False(MainData.registerAdMovieTimes());
     }
 
     [Fact]
