@@ -81,7 +81,7 @@ public class CountryBallBase : MonoBehaviour {
 		// Instantiated so that texture and face changes affect only this ball, not every renderer
 		// sharing the asset. Element 0 of the renderer's shared materials must be the flag
 		// material.
-		flagMaterial = Object.Instantiate(sharedMaterials[0]) as Material;
+		flagMaterial = Object.Instantiate(sharedMaterials[0]);
 		if (flagMaterial.HasProperty("_FaceTex"))
 		{
 			defaultFace = flagMaterial.GetTexture("_FaceTex");
@@ -248,7 +248,7 @@ public class CountryBallBase : MonoBehaviour {
 			{
 				// Each face overlay gets its own material instance and is appended after the flag
 				// material as an extra renderer material.
-				Material additionalTextureMaterial = Object.Instantiate(Resources.Load<Material>("Material/FaceAddition")) as Material;
+				Material additionalTextureMaterial = Object.Instantiate(Resources.Load<Material>("Material/FaceAddition"));
 				additionalTextureMaterial.mainTexture = objectData.additionalTexture;
 				newMats.Add(additionalTextureMaterial);
 				faceMaterials.Add(additionalTextureMaterial);
@@ -273,7 +273,7 @@ public class CountryBallBase : MonoBehaviour {
 				// skipped silently.
 				if (joint)
 				{
-					GameObject gObj = Object.Instantiate(addition.model) as GameObject;
+					GameObject gObj = Object.Instantiate(addition.model);
 					gObj.transform.parent = joint;
 					gObj.transform.localPosition = addition.position;
 					gObj.transform.localEulerAngles = addition.rotation;
@@ -287,7 +287,7 @@ public class CountryBallBase : MonoBehaviour {
 		// mustEquip's face texture is still shown.
 		if (defaultFace && data && data.mustEquip && data.mustEquip.additionalTexture)
 		{
-			Material material = Object.Instantiate(Resources.Load<Material>("Material/FaceAddition")) as Material;
+			Material material = Object.Instantiate(Resources.Load<Material>("Material/FaceAddition"));
 			material.mainTexture = data.mustEquip.additionalTexture;
 			newMats.Add(material);
 			faceMaterials.Add(material);

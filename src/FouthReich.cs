@@ -261,7 +261,7 @@ public class FouthReich : CountryBallBase, IHittable {
 			}
 		}
 		
-		GameObject gObj = Instantiate(groundEffect) as GameObject;
+		GameObject gObj = Instantiate(groundEffect);
 		gObj.transform.position = transform.position;
 		gObj.transform.rotation = transform.rotation;
 		

@@ -234,8 +234,8 @@ public class GameOverController : MonoBehaviour
 
 
 		gameOverVault.camera.transform.position = gameOverVault.cameraPos1;
-		gameOverVault.camera.transform.DOMove (gameOverVault.cameraPos2, gameOverVault.duration).SetEase (Ease.Linear).OnComplete (new TweenCallback(() => {
-		}));
+		gameOverVault.camera.transform.DOMove (gameOverVault.cameraPos2, gameOverVault.duration).SetEase (Ease.Linear).OnComplete (() => {
+		});
 
 		Vector3 doorSize = gameOverVault.door.GetComponent<MeshRenderer>().bounds.size;
 		Vector3 doorPos = gameOverVault.door.position;
@@ -251,10 +251,10 @@ public class GameOverController : MonoBehaviour
 		}, x => {
 			doorRoll = x;
 			gameOverVault.door.localEulerAngles = new Vector3(0f, 0f, doorRoll);
-		}, 0f, gameOverVault.doorMoveDuration).SetDelay (gameOverVault.doorMoveTime).SetEase (Ease.Linear).OnComplete (new TweenCallback(() => {
+		}, 0f, gameOverVault.doorMoveDuration).SetDelay (gameOverVault.doorMoveTime).SetEase (Ease.Linear).OnComplete (() => {
 			// Once the roll ends the door slides back along Z by its own depth.
 			gameOverVault.door.DOMoveZ(gameOverVault.door.position.z + doorSize.z, 3f).SetDelay(0.5f).SetEase(Ease.Linear);
-		}));
+		});
 
 
 		yield return null;

@@ -41,8 +41,8 @@ public class LeadingPath : MonoBehaviour {
 
 		for (int i=0; i<polygon; i++) {
 
-			Quaternion curStart = Quaternion.Lerp (start, end, (float)i / (float)polygon);
-			Quaternion curEnd = Quaternion.Lerp (start, end, (float)(i + 1) / (float)polygon);
+			Quaternion curStart = Quaternion.Lerp (start, end, (float)i / polygon);
+			Quaternion curEnd = Quaternion.Lerp (start, end, (float)(i + 1) / polygon);
 
 			Vector3 curStartNormal = curStart * Vector3.up;
 			Vector3 curEndNormal = curEnd * Vector3.up;
@@ -53,10 +53,10 @@ public class LeadingPath : MonoBehaviour {
 
 			float curDeltaAngle = Quaternion.Angle (curStart, end);
 			float nextDeltaAngle = Quaternion.Angle (curEnd, end);
-			float nextRadius = Mathf.Lerp(startRadius, endRadius, (float)(i+1) / (float)polygon);
+			float nextRadius = Mathf.Lerp(startRadius, endRadius, (float)(i+1) / polygon);
 
 			if (i == 0) {
-				float curRadius = Mathf.Lerp(startRadius, endRadius, (float)i / (float)polygon);
+				float curRadius = Mathf.Lerp(startRadius, endRadius, (float)i / polygon);
 				vertices [0] = curStartNormal * curRadius + curOuter;
 				vertices [1] = curStartNormal * curRadius - curOuter;
 

@@ -112,7 +112,7 @@ public class ZombieBehaviour : AdditionalAI {
 			// find blockage
 			bool blocked = false;
 			foreach (var country in CountryBall.list) {
-				if (ball == (Object)this)
+				if (ball == this)
 					continue;
 
 				// Within 12 units, an innocent ball becomes the victim; a non-innocent one counts
