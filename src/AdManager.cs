@@ -56,9 +56,7 @@ public class AdManager : MonoBehaviour
 
 	static AdRequest createAdRequest ()
 	{
-		AdRequest adRequest =  new AdRequest.Builder ().Build ();
-
-		return adRequest;
+		return new AdRequest.Builder ().Build ();
 	}
 
 	public static void clearAdRequest ()

@@ -99,8 +99,6 @@ public class Alien : MonoBehaviour, IHittable {
             var temp = Quaternion.Inverse(globe) * globe2 * Vector3.up;
             temp.y = 0;
             var local2 = Quaternion.FromToRotation(Vector3.forward, temp);
-            var moveDir = Quaternion.RotateTowards(Quaternion.identity,
-                Quaternion.FromToRotation(globe * Vector3.up, globe2 * Vector3.up), 1) * transform.position - transform.position;
             // Moves along the globe surface at speed degrees per second and turns to face the
             // victim at 180 degrees per second.
             var globeCurrent = Quaternion.RotateTowards(globe, globe2, Time.deltaTime * speed);

@@ -53,8 +53,6 @@ public class CameraController : MonoBehaviour
 
 	public void onEarthDrag (BaseEventData baseEvent)
 	{
-		PointerEventData p = baseEvent as PointerEventData;
-
 		dragTime = Time.realtimeSinceStartup;
 		// Coasting velocity is cleared while a finger is down and is set only on release.
 		dragVelocity = Vector2.zero;
@@ -74,7 +72,6 @@ public class CameraController : MonoBehaviour
 
 		if (MainData.controlType == MainData.ControlType.AxisBased) {
 			RaycastHit hit;
-			Quaternion touchRotation = Quaternion.identity;
 			if (Physics.Raycast (GetComponent<Camera> ().ScreenPointToRay (p.pressPosition), out hit, 9999f, 1 << LayerMask.NameToLayer ("BG"))) {
 
 				// Last frame's delta becomes a per-second rate. For example, 20 px on a 1080 px

@@ -375,7 +375,6 @@ public class CountryBall : CountryBallBase,IHittable
     {
         yield return null;
         GetComponent<Animation>().Play(animations.walkAnimation.name);
-        float time = animations.walkAnimation.length;
 
         // globe maps world up onto the surface normal at this position, so rotations are expressed
         // on the planet's surface; local is the heading relative to that normal.
@@ -684,12 +683,10 @@ public class CountryBall : CountryBallBase,IHittable
     public static Quaternion faceTo(Transform target, Transform look)
     {
         Quaternion globe = Quaternion.FromToRotation(Vector3.up, target.position);
-        Quaternion local = Quaternion.Inverse(globe) * target.rotation;
         Quaternion globeR = Quaternion.FromToRotation(Vector3.up, look.position);
         Vector3 temp = Quaternion.Inverse(globe) * globeR * Vector3.up;
         temp.y = 0;
-        Quaternion localR = Quaternion.FromToRotation(Vector3.forward, temp);
-        return localR;
+        return Quaternion.FromToRotation(Vector3.forward, temp);
     }
     public float getHealthRate()
     {

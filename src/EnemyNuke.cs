@@ -133,10 +133,9 @@ public class EnemyNuke : AdditionalAI {
 
 
 		var gObj = GameObject.Instantiate(explosionSource);
-		var t = gObj.transform;
 		var up = transform.position;
 		gObj.transform.up = up;
-		t.position = up;
+		gObj.transform.position = up;
 		// Destroy takes effect at the end of the frame, so the loop and the happiness change below
 		// still run in this coroutine.
 		Destroy(gameObject);

@@ -100,7 +100,6 @@ public class FouthReich : CountryBallBase, IHittable {
 			if (Vector3.Distance(item.transform.position, transform.position) < 12)
 			{
 				// 攻撃
-				Vector3 diff = item.transform.position - transform.position;
 				item.damage(new DamageData {
 					sender = this, 
 					damage = difficultySetting.walkDamage, 
@@ -205,7 +204,6 @@ public class FouthReich : CountryBallBase, IHittable {
 	IEnumerator doBigJump()
 	{
 		GetComponent<Animation>().Stop();
-		float time = animations.jumpAnimation.length;
 		
 		onGround = false;
 		
@@ -224,13 +222,10 @@ public class FouthReich : CountryBallBase, IHittable {
 		float duration = Quaternion.Angle(Quaternion.identity, rnd) / jumpSpeed;
 		
 		float timer = 0;
-		bool goBreak = false;
 		float height = duration * jumpHeight;
 		
 		while (timer < duration)
 		{
-			Vector3 moveDir = Quaternion.RotateTowards(Quaternion.identity, Quaternion.FromToRotation(globe * Vector3.up, globe2 * Vector3.up), 1) * transform.position - transform.position;
-			
 			timer += Time.deltaTime;
 			Quaternion globeCurrent = Quaternion.Lerp(globe, globe2, timer/ duration);
 			// The facing turns toward the travel direction within the first 0.5 seconds,
@@ -250,7 +245,6 @@ public class FouthReich : CountryBallBase, IHittable {
 			if (Vector3.Distance(item.transform.position, transform.position) < jumpHitRange)
 			{
 				// 攻撃
-				Vector3 diff = item.transform.position - transform.position;
 				item.damage(new DamageData {
 					sender = this, 
 					damage = difficultySetting.jumpDamage, 
@@ -297,7 +291,6 @@ public class FouthReich : CountryBallBase, IHittable {
 		yield return null;
 		
 		GetComponent<Animation>().Play(animations.walkAnimation.name);
-		float time = animations.walkAnimation.length;
 		
 		Quaternion globe = Quaternion.FromToRotation(Vector3.up, transform.position);
 		Quaternion local = Quaternion.Inverse(globe) * transform.rotation;
@@ -312,12 +305,9 @@ public class FouthReich : CountryBallBase, IHittable {
 		float duration = Quaternion.Angle(Quaternion.identity, rnd) / walkSpeed;
 		
 		float timer = 0;
-		bool goBreak = false;
 
 		while (timer < duration)
 		{
-			Vector3 moveDir = Quaternion.RotateTowards(Quaternion.identity, Quaternion.FromToRotation(globe * Vector3.up, globe2 * Vector3.up), 1) * transform.position - transform.position;
-			
 			timer += Time.deltaTime;
 			Quaternion globeCurrent = Quaternion.Lerp(globe, globe2, timer/ duration);
 			Quaternion localCurrent = Quaternion.Lerp(local, local2, timer/ 0.5f);

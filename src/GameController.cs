@@ -307,7 +307,6 @@ public class GameController : MonoBehaviour {
 		tutorLibrary.arrow.gameObject.SetActive (true);
 		tutorLibrary.arrow.target = ball.transform;
 		while (true) {
-			Quaternion rotation = Quaternion.identity;
 			Ray hit;
 			// The probe ray goes through the point 40% up the viewport, hitting a sphere of radius
 			// 68 centred at the origin.
@@ -384,10 +383,8 @@ public class GameController : MonoBehaviour {
 
 	void setCrisis (CrisisData currentCrisis = null,CountryBall ball = null) {
 		if (currentCrisis == null) {
-			List<CrisisData> tempCrisises = new List<CrisisData> ();
 			float totalRare = 0f;
 			foreach (var item in gameLibrary.crisises) {
-				tempCrisises.Add (item);
 				totalRare += 1f;
 			}
 			// This is a uniform pick: every entry adds 1, so a value in [0, count) counts down to
@@ -561,13 +558,6 @@ public class GameController : MonoBehaviour {
 						}
 					}
 				}
-			}
-		}
-		// This sum is never read; the game-over branch below computes its own copy.
-		float sum = 0f;
-		foreach (TempData.PlayerDepression item in TempData.current.playerDepressRecord) {
-			if (Time.time - item.time < 30f) {
-				sum += item.happiness;
 			}
 		}
 		if (happiness < 0.2f) {

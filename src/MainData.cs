@@ -243,8 +243,7 @@ public partial class MainData : MonoBehaviour {
         if(lockedCountryCanUnlockList.Count == 0) {
             return null;
         }
-        int result = UnityEngine.Random.Range(0, lockedCountryCanUnlockList.Count);
-        return lockedCountryCanUnlockList[result];
+        return lockedCountryCanUnlockList[UnityEngine.Random.Range(0, lockedCountryCanUnlockList.Count)];
     }
 
     /// <summary>

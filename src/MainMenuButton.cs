@@ -20,13 +20,12 @@ public class MainMenuButton : MonoBehaviour {
 			corners[i] = referenceCamera.WorldToScreenPoint(corners[i]);
 		}
 
-		var rect = Rect.MinMaxRect(
+		return Rect.MinMaxRect(
 			Mathf.Min(corners[0].x, corners[1].x, corners[2].x, corners[3].x) + margin,
 			Mathf.Min(corners[0].y, corners[1].y, corners[2].y, corners[3].y) + margin,
 			Mathf.Max(corners[0].x, corners[1].x, corners[2].x, corners[3].x) - margin,
 			Mathf.Max(corners[0].y, corners[1].y, corners[2].y, corners[3].y) - margin
 		);
-		return rect;
 	}
 
 	private void LateUpdate() {
@@ -35,7 +34,6 @@ public class MainMenuButton : MonoBehaviour {
 
 		if (!enabled)
 			return;
-		var rt = GetComponent<RectTransform>();
 		var rect = getScreenRect();
 		var fullRect = new Rect(0, 0, Screen.width, Screen.height);
 

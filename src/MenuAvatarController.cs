@@ -83,7 +83,6 @@ public class MenuAvatarController : MonoBehaviour
             {
                 for (int x = 0; x < column; x++)
                 {
-                    int index = x + y * column + page * column * row;
                     var button = Instantiate(buttonSource);
                     buttons.Add(button);
                     button.GetComponent<RectTransform>().SetParent(buttonsPanel);
@@ -180,9 +179,6 @@ public class MenuAvatarController : MonoBehaviour
 
     void Update()
     {
-        var softness = Vector3.Distance(haircutOriPoint, haircutPoint);
-        var softnessR = Quaternion.Angle(Quaternion.Euler(haircutRotation), Quaternion.Euler(haircutOriRotation));
-
         // Moves the figure in over 0.5 s while the selection differs from the shown avatar, then
         // starts the swap once; it returns over 0.5 s after current catches up.
         if (MainData.avatarCountry != current)

@@ -116,8 +116,6 @@ public class NewWorldOrder : MonoBehaviour , IHittable {
 
     public void updateAnimation() {
 
-        List<AnimationClip> clips = new List<AnimationClip>();
-
     }
 
     /// <summary>
@@ -272,11 +270,9 @@ public class NewWorldOrder : MonoBehaviour , IHittable {
             // planet surface.
             Vector3 endPos = Quaternion.AngleAxis(Random.Range(-30, 30f), transform.up) * Quaternion.AngleAxis(Random.Range(50, 85f), transform.right) * startPos;
             endPos = endPos.normalized * MainData.EarthRadius;
-            Vector3 controlPos = Quaternion.Lerp(Quaternion.LookRotation(startPos), Quaternion.LookRotation(endPos), 0.5f) * startPos;
-            // This overwrites the slerp result above. The curve's control point is the midpoint of
-            // start and end, lifted to 1.72 times EarthRadius, so each missile arcs above the
-            // surface.
-            controlPos = (startPos + endPos) / 2f;
+            // The curve's control point is the midpoint of start and end, lifted to 1.72 times
+            // EarthRadius, so each missile arcs above the surface.
+            Vector3 controlPos = (startPos + endPos) / 2f;
             controlPos = controlPos.normalized * MainData.EarthRadius * 1.72f;
             MusicSoundController.playSound(soundLibrary.missile[Random.Range(0, soundLibrary.missile.Length)]);
             var missile = Instantiate(missileSource);
@@ -500,8 +496,6 @@ public class NewWorldOrder : MonoBehaviour , IHittable {
         // shifting or rushing and walkDamage otherwise.
         foreach (var countryBall in CountryBall.list) {
             if (Vector3.Distance(countryBall.transform.position, transform.position) < 12f) {
-
-                Vector3 diff = (countryBall.transform.position - transform.position);
 
                 countryBall.damage(new DamageData() {
                     sender = this,

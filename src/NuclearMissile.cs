@@ -35,8 +35,6 @@ public class NuclearMissile : MonoBehaviour {
 	}
 
 	void Update () {
-		float startToCenter = Vector3.Distance(startPosition,movementCenter);
-
 		// The missile sweeps 360 minus the start-end angle, so it takes the long way around the
 		// centre. It reaches the end when timer equals duration.
 		float angleStartEnd = 360-Vector3.Angle(startPosition - movementCenter, endPosition - movementCenter);

@@ -62,7 +62,7 @@ public class NuclearSystem:PlayerWeapon{
 			GameController.instance.gameLibrary.leftBall.doKeyDownAnimation();
 			GameController.instance.gameLibrary.rightBall.doKeyDownAnimation();
 
-				GameObject tapEffectInstance = createTapEffect(tapEffect,hit);
+				createTapEffect(tapEffect,hit);
 			}
 	}
 

@@ -38,7 +38,6 @@ public class RealTimePlanarMapping : MonoBehaviour {
         mesh.uv = uvs;
     }
     private void OnDrawGizmosSelected() {
-        var center = transform.TransformPoint(offset);
         // The four corners drawn here are the points that map to UV 0 and 1 on each axis.
         var p1 = transform.TransformPoint(offset + Quaternion.Euler(rotation) * new Vector3(-mappingSize.x / 2, -mappingSize.y / 2, 0));
         var p2 = transform.TransformPoint(offset + Quaternion.Euler(rotation) * new Vector3(mappingSize.x / 2, -mappingSize.y / 2, 0));

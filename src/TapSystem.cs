@@ -43,7 +43,7 @@ public class TapSystem:PlayerWeapon{
 				MusicSoundController.playSound(tapCountry);
 				TempData.current.tapRecord++;
 			}else if(raycastGround(pointEvent.pressPosition,out hit)){
-				GameObject tapEffectInstance = createTapEffect(tapEffect,hit);
+				createTapEffect(tapEffect,hit);
 				MusicSoundController.playSound(tapGround);
 			}
 		}

@@ -32,10 +32,9 @@ public class TinyMissile : MonoBehaviour {
 			() =>
 			{
 				var effect = GameObject.Instantiate<GameObject>(hitEffectSource);
-				var effectTransform = effect.transform;
 				var up = endPos;
 				effect.transform.position = up;
-				effectTransform.up = up;
+				effect.transform.up = up;
 				var colliders = Physics.OverlapSphere(endPos, effectiveRadius);
 
 				foreach (var collider in colliders) {
