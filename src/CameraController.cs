@@ -86,9 +86,9 @@ public class CameraController : MonoBehaviour
 
 	public static float GetDistPointToLine (Vector3 origin, Vector3 direction, Vector3 point)
 	{
-		Vector3 point_offset = origin - point;
+		Vector3 pointOffset = origin - point;
 		// Direction must be unit length for this to remove the along-line part.
-		Vector3 dist = point_offset - Vector3.Dot (point_offset, direction) * direction;
+		Vector3 dist = pointOffset - Vector3.Dot (pointOffset, direction) * direction;
 		return dist.magnitude;
 	}
 

@@ -824,8 +824,8 @@ public class GameController : MonoBehaviour {
 	public IEnumerator doGameOver () {
 		// The scene loads in the background but stays hidden until the game-over messages have
 		// been shown.
-		AsyncOperation asyO = SceneManager.LoadSceneAsync ("gameover");
-		asyO.allowSceneActivation = false;
+		AsyncOperation sceneLoad = SceneManager.LoadSceneAsync ("gameover");
+		sceneLoad.allowSceneActivation = false;
 
 		Analytics.CustomEvent ("game_over",new Dictionary<string, object> {
 			{ "happiness", happiness },
@@ -861,7 +861,7 @@ public class GameController : MonoBehaviour {
 		// Recording stops a frame before the scene switch.
 		Everyplay.StopRecording ();
 		yield return null;
-		asyO.allowSceneActivation = true;
+		sceneLoad.allowSceneActivation = true;
 	}
 
 

@@ -66,13 +66,13 @@ public class MenuAvatarController : MonoBehaviour
         Vector3[] corners = new Vector3[4];
         buttonsPanel.GetWorldCorners(corners);
 
-        RectTransform rt_trans = buttonSource.GetComponent<RectTransform>();
+        RectTransform buttonRT = buttonSource.GetComponent<RectTransform>();
 
         // The number of buttons that fit across: one button plus as many button+space steps as the
         // width minus both margins allows. Example: width 500, margin 18, button 100, space 10
         // gives floor(364/110 + 1) = 4.
-        int column = Mathf.FloorToInt((buttonsPanel.rect.width - margin * 2 - rt_trans.rect.width) / (rt_trans.rect.width + space) + 1);
-        int row = Mathf.FloorToInt((buttonsPanel.rect.height - margin * 2 - rt_trans.rect.height) / (rt_trans.rect.height + space) + 1);
+        int column = Mathf.FloorToInt((buttonsPanel.rect.width - margin * 2 - buttonRT.rect.width) / (buttonRT.rect.width + space) + 1);
+        int row = Mathf.FloorToInt((buttonsPanel.rect.height - margin * 2 - buttonRT.rect.height) / (buttonRT.rect.height + space) + 1);
 
 
         // The buttons are created once and reused for every page, so the grid size is fixed by the
@@ -90,8 +90,8 @@ public class MenuAvatarController : MonoBehaviour
                     // (1 = top-left, 2 = top-right, 0 = bottom-left) by its offset as a fraction
                     // of the panel size.
                     button.transform.position =
-                        Vector3.Lerp(corners[1], corners[2], (margin + (rt_trans.rect.width + space) * x + rt_trans.rect.width * 0.5f) / buttonsPanel.rect.width)
-                        + (corners[0] - corners[1]) * ((margin + (rt_trans.rect.height + space) * y + rt_trans.rect.height * 0.5f) / buttonsPanel.rect.height);
+                        Vector3.Lerp(corners[1], corners[2], (margin + (buttonRT.rect.width + space) * x + buttonRT.rect.width * 0.5f) / buttonsPanel.rect.width)
+                        + (corners[0] - corners[1]) * ((margin + (buttonRT.rect.height + space) * y + buttonRT.rect.height * 0.5f) / buttonsPanel.rect.height);
                     button.transform.localScale = Vector3.one;
                     button.transform.localRotation = Quaternion.identity;
                 } 
@@ -160,10 +160,10 @@ public class MenuAvatarController : MonoBehaviour
         Vector3[] corners = new Vector3[4];
         buttonsPanel.GetWorldCorners(corners);
 
-        RectTransform rt_trans = buttonSource.GetComponent<RectTransform>();
+        RectTransform buttonRT = buttonSource.GetComponent<RectTransform>();
 
-        int column = Mathf.FloorToInt((buttonsPanel.rect.width - margin * 2 - rt_trans.rect.width) / (rt_trans.rect.width + space) + 1);
-        int row = Mathf.FloorToInt((buttonsPanel.rect.height - margin * 2 - rt_trans.rect.height) / (rt_trans.rect.height + space) + 1);
+        int column = Mathf.FloorToInt((buttonsPanel.rect.width - margin * 2 - buttonRT.rect.width) / (buttonRT.rect.width + space) + 1);
+        int row = Mathf.FloorToInt((buttonsPanel.rect.height - margin * 2 - buttonRT.rect.height) / (buttonRT.rect.height + space) + 1);
 
         // Moves on only when the next page would start inside the list, so there is never an empty
         // page.
