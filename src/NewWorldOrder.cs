@@ -115,7 +115,6 @@ public class NewWorldOrder : MonoBehaviour , IHittable {
     }
 
     public void updateAnimation() {
-
     }
 
     /// <summary>
