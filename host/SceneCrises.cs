@@ -19,7 +19,7 @@ public static partial class Scenes {
             s.radius = radius;
         }
         Renderer look(string n, Transform parent) {
-            var r = (Renderer)make(n, parent, typeof(MeshRenderer)).GetComponent<MeshRenderer>();
+            var r = make(n, parent, typeof(MeshRenderer)).GetComponent<MeshRenderer>();
             r.sharedMaterial = new Material(Shader.Find("Standard"));
             return r;
         }

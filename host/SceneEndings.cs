@@ -55,9 +55,9 @@ public static partial class Scenes {
             speech = new[] { "<a>Hello? Is anybody still out there?", "<b>Only you and me are left.", "<fade>", "<a>I will tie the knot, then." }
         };
 
-        var fat = root("Obesity");
-        var obesity = fat.AddComponent<ObesityEnding>();
-        obesity.textBubble = bubble("Bubble", fat.transform);
+        var obesityRoot = root("Obesity");
+        var obesity = obesityRoot.AddComponent<ObesityEnding>();
+        obesity.textBubble = bubble("Bubble", obesityRoot.transform);
         obesity.speech = new[] { "One more McFreedom burger...", "My heart! Call a doctor!" };
 
         var panel = root("ResultPanel");
@@ -92,10 +92,10 @@ public static partial class Scenes {
             o.WriteLine($"result: score {r.score.text}, solved {r.solved.text}, time {r.timer.text}, coins {r.coin.text}, extra {r.extraCoin.text}, movie button {(r.movieButton.interactable ? "on" : "off")}");
             return;
         }
-        foreach (var t in new[] { c.gameOverUNJudge.root, c.gameOverVault.root, c.gameOverNoMan.root, c.gameOverObesity.gameObject }) {
-            if (!t.activeSelf) continue;
-            var line = t.GetComponentInChildren<Text>();
-            o.WriteLine("ending: " + t.name + (line && line.text != "" ? ": " + line.text : ""));
+        foreach (var ending in new[] { c.gameOverUNJudge.root, c.gameOverVault.root, c.gameOverNoMan.root, c.gameOverObesity.gameObject }) {
+            if (!ending.activeSelf) continue;
+            var line = ending.GetComponentInChildren<Text>();
+            o.WriteLine("ending: " + ending.name + (line && line.text != "" ? ": " + line.text : ""));
         }
     }
 }

@@ -221,14 +221,14 @@ public static partial class Scenes {
         var pause = cover(ui<PausePanel>("PausePanel", canvas));
         button("Resume", pause.transform, pause.onExitTap);
         button("PauseButton", canvas, gc.onPauseTap);
-        var test = ui("TestPanel", canvas);
-        var slider = ui<Slider>("TestDifficulty", test.transform);
+        var testPanel = ui("TestPanel", canvas);
+        var slider = ui<Slider>("TestDifficulty", testPanel.transform);
         slider.maxValue = 200;
         slider.wholeNumbers = true;
         slider.onValueChanged.AddListener(gc.setSolvedSpawnsForTest);
         for (int i = 0; i < crises.Count; i++) {
             int n = i;
-            button("spawn_" + crises[i].name, test.transform, () => gc.onTestSpawnEnemy(n));
+            button("spawn_" + crises[i].name, testPanel.transform, () => gc.onTestSpawnEnemy(n));
         }
         var over = cover(ui("GameOver", canvas).transform).gameObject;
         var buttons = ui<HorizontalLayoutGroup>("WeaponButtons", canvas);
@@ -262,8 +262,8 @@ public static partial class Scenes {
         gc.uiLibrary = new GameController.UILibrary {
             score = ui<Text>("Score", canvas), happinessBar = bar, upperTextBubble = hide(bubble),
             crisisIcons = ui<GridLayoutGroup>("CrisisIcons", canvas), tutorialPanel = hide(tutor),
-            countryTextBubbleSource = hide(speech), pausePanel = hide(pause), testPanel = test,
-            testDifficultySlider = slider, testDifficultyText = ui<Text>("TestDifficultyText", test.transform),
+            countryTextBubbleSource = hide(speech), pausePanel = hide(pause), testPanel = testPanel,
+            testDifficultySlider = slider, testDifficultyText = ui<Text>("TestDifficultyText", testPanel.transform),
             losingAlertRed = ui<Image>("LosingAlert", canvas), dragArea = drag,
             healthEnemy = health("HealthEnemy"), healthFriend = health("HealthFriend"),
             gameOver = over, gameOverMessage = ui<Text>("GameOverMessage", over.transform)

@@ -108,23 +108,23 @@ public static partial class Scenes {
         Transform uiOfPage(int i) => pairs[i].scene.uiCanvas;
 
         // Settings.
-        var set = pageOf(0).AddComponent<MenuController>();
+        var settings = pageOf(0).AddComponent<MenuController>();
         var u = uiOfPage(0);
-        set.buttonAxisBased = button("AxisBasedButton", u, set.onAxisBasedTap);
-        set.buttonPointBased = button("PointBasedButton", u, set.onPointBasedTap);
-        set.buttonTestMode = button("TestModeButton", u, set.onTestTap);
-        text("Label", set.buttonTestMode.transform, "Test Mode\nOff");
-        set.tutorialToggle = ui<Toggle>("TutorialToggle", u);
-        set.tutorialToggle.onValueChanged.AddListener(v => set.onTutorialToggle());
-        set.everyPlayToggle = ui<Toggle>("RecordingToggle", u);
-        set.everyPlayToggle.onValueChanged.AddListener(v => set.onEveryPlayToggle());
-        set.musicSlider = ui<Slider>("MusicSlider", u);
-        set.soundSlider = ui<Slider>("SoundSlider", u);
-        set.scene = "main";
-        button("ClearDataButton", u, set.onClearTap);
+        settings.buttonAxisBased = button("AxisBasedButton", u, settings.onAxisBasedTap);
+        settings.buttonPointBased = button("PointBasedButton", u, settings.onPointBasedTap);
+        settings.buttonTestMode = button("TestModeButton", u, settings.onTestTap);
+        text("Label", settings.buttonTestMode.transform, "Test Mode\nOff");
+        settings.tutorialToggle = ui<Toggle>("TutorialToggle", u);
+        settings.tutorialToggle.onValueChanged.AddListener(v => settings.onTutorialToggle());
+        settings.everyPlayToggle = ui<Toggle>("RecordingToggle", u);
+        settings.everyPlayToggle.onValueChanged.AddListener(v => settings.onEveryPlayToggle());
+        settings.musicSlider = ui<Slider>("MusicSlider", u);
+        settings.soundSlider = ui<Slider>("SoundSlider", u);
+        settings.scene = "main";
+        button("ClearDataButton", u, settings.onClearTap);
         for (int i = 1; i <= 4; i++) {
             int type = i;
-            button("EndingTest" + i, u, () => set.onEndingTest(type));
+            button("EndingTest" + i, u, () => settings.onEndingTest(type));
         }
 
         // Avatar: the grid of country buttons (from a prefab), the displayed avatar and the haircut figure.

@@ -110,7 +110,7 @@ public class CrisisTests {
         Play.run("wait 0.5");
         Assert.False(z);
         Assert.Contains("score: 000010", status());
-        z = spawn<ZombieApocalypse>("zombie_apocalypse");
+        spawn<ZombieApocalypse>("zombie_apocalypse");
         Assert.Matches("zombies: [0-9]+ [0-9]+( \\(hidden\\))?, ", Play.run("wait 30", "status"));
     }
 
@@ -131,8 +131,8 @@ public class CrisisTests {
     [Fact]
     public void FourthReichStompsUntilTappedDownThenTurnsIntoGermany() {
         start();
-        var r = spawn<FouthReich>("fourth_reich");
-        var repel = r.GetComponent<RepulsiveObject>();
+        var reich = spawn<FouthReich>("fourth_reich");
+        var repel = reich.GetComponent<RepulsiveObject>();
         tap(repel, 1);
         Assert.Contains("health bars: fourth_reich 0.96", status());
         waitFor(() => CountryBall.list.Any(b => b.hp < b.hpMax), 15);
@@ -140,7 +140,7 @@ public class CrisisTests {
         tap(repel, 40);
         Assert.Contains("score: 000200", status());
         Play.run("wait 3");
-        Assert.False(r);
+        Assert.False(reich);
         var germany = CountryBall.list.Last();
         Assert.Equal("germany", germany.getCountry().name);
         Assert.Equal(62f, germany.transform.position.magnitude, 1);
@@ -150,8 +150,8 @@ public class CrisisTests {
     [Fact]
     public void NewWorldOrderRampagesUntilShockedAndGunnedDown() {
         start();
-        var n = spawn<NewWorldOrder>("new_world_order");
-        var repel = n.GetComponent<RepulsiveObject>();
+        var nwo = spawn<NewWorldOrder>("new_world_order");
+        var repel = nwo.GetComponent<RepulsiveObject>();
         waitFor(() => CountryBall.list.Any(b => b.hp < b.hpMax), 15);
         Assert.Contains(CountryBall.list, b => b.hp < b.hpMax);
         for (int i = 0; i < 4 && repel; i++) {
@@ -164,7 +164,7 @@ public class CrisisTests {
         }
         Assert.Contains("score: 000300", status());
         Play.run("wait 0.5");
-        Assert.False(n);
+        Assert.False(nwo);
     }
 
     [Fact]
@@ -227,33 +227,33 @@ public class CrisisTests {
     [Fact]
     public void BossesStandShakingAfterElectricHits() {
         start();
-        var r = spawn<FouthReich>("fourth_reich");
-        var n = spawn<NewWorldOrder>("new_world_order");
+        var reich = spawn<FouthReich>("fourth_reich");
+        var nwo = spawn<NewWorldOrder>("new_world_order");
         Play.run("wait 1");
         void act(string name) {
-            n.StopCoroutine(n.currentCoroutine);
-            n.currentCoroutine = n.StartCoroutine(name);
+            nwo.StopCoroutine(nwo.currentCoroutine);
+            nwo.currentCoroutine = nwo.StartCoroutine(name);
         }
         act("doMinigun");
-        waitFor(() => n.soundLibrary.minigun.isPlaying, 2);
-        Assert.True(n.soundLibrary.minigun.isPlaying);
+        waitFor(() => nwo.soundLibrary.minigun.isPlaying, 2);
+        Assert.True(nwo.soundLibrary.minigun.isPlaying);
         var shock = new DamageData { damage = 1, type = DamageData.DamageType.Electric };
-        r.damage(shock);
-        n.damage(shock);
-        Assert.False(n.soundLibrary.minigun.isPlaying);
-        Vector3 pr = r.transform.position, pn = n.transform.position;
+        reich.damage(shock);
+        nwo.damage(shock);
+        Assert.False(nwo.soundLibrary.minigun.isPlaying);
+        Vector3 pr = reich.transform.position, pn = nwo.transform.position;
         Play.run("wait 9.5");
-        Assert.Equal(pr, r.transform.position);
-        Assert.Equal(pn, n.transform.position);
+        Assert.Equal(pr, reich.transform.position);
+        Assert.Equal(pn, nwo.transform.position);
         act("doShift");
         Play.run("wait 0.5");
-        Assert.True(n.soundLibrary.shift.isPlaying);
-        n.damage(shock);
-        Assert.False(n.soundLibrary.shift.isPlaying);
+        Assert.True(nwo.soundLibrary.shift.isPlaying);
+        nwo.damage(shock);
+        Assert.False(nwo.soundLibrary.shift.isPlaying);
         act("doRush");
         Play.run("wait 0.7");
-        Assert.True(n.rocketFire.gameObject.activeSelf);
-        n.damage(shock);
-        Assert.False(n.rocketFire.gameObject.activeSelf);
+        Assert.True(nwo.rocketFire.gameObject.activeSelf);
+        nwo.damage(shock);
+        Assert.False(nwo.rocketFire.gameObject.activeSelf);
     }
 }

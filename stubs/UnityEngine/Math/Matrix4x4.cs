@@ -4,10 +4,10 @@ using System.Runtime.CompilerServices;
 
 namespace UnityEngine {
     [InlineArray(16)]
-    struct Float16 { float e; }
+    struct Elements16 { float e; }
 
     public struct Matrix4x4 {
-        Float16 m; // element (row r, column c) at r + c * 4, as Unity indexes it
+        Elements16 m; // element (row r, column c) at r + c * 4, as Unity indexes it
         public float this[int i] { get => m[i]; set => m[i] = value; }
         public float this[int r, int c] { get => m[r + c * 4]; set => m[r + c * 4] = value; }
         public static Matrix4x4 identity { get { var o = new Matrix4x4(); o[0] = o[5] = o[10] = o[15] = 1; return o; } }

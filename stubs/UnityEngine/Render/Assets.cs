@@ -57,7 +57,7 @@ namespace UnityEngine {
             var png = new MemoryStream();
             png.Write(new byte[] { 137, 80, 78, 71, 13, 10, 26, 10 });
             var hdr = new byte[13];
-            Be(hdr, 0, width); Be(hdr, 4, height);
+            WriteBigEndian(hdr, 0, width); WriteBigEndian(hdr, 4, height);
             hdr[8] = 8; hdr[9] = 6;
             Chunk(png, "IHDR", hdr);
             var raw = new MemoryStream();
@@ -69,10 +69,10 @@ namespace UnityEngine {
             Chunk(png, "IEND", new byte[0]);
             return png.ToArray();
         }
-        static void Be(byte[] b, int at, int v) { for (int i = 0; i < 4; i++) b[at + i] = (byte)(v >> (24 - 8 * i)); }
+        static void WriteBigEndian(byte[] b, int at, int v) { for (int i = 0; i < 4; i++) b[at + i] = (byte)(v >> (24 - 8 * i)); }
         static void Chunk(Stream s, string type, byte[] data) {
             var b = new byte[data.Length + 12];
-            Be(b, 0, data.Length);
+            WriteBigEndian(b, 0, data.Length);
             for (int i = 0; i < 4; i++) b[4 + i] = (byte)type[i];
             data.CopyTo(b, 8);
             uint c = 0xFFFFFFFF;
@@ -80,7 +80,7 @@ namespace UnityEngine {
                 c ^= b[i];
                 for (int k = 0; k < 8; k++) c = (c >> 1) ^ (0xEDB88320 & (0 - (c & 1)));
             }
-            Be(b, b.Length - 4, (int)~c);
+            WriteBigEndian(b, b.Length - 4, (int)~c);
             s.Write(b);
         }
     }

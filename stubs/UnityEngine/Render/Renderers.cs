@@ -15,7 +15,7 @@ namespace UnityEngine {
         // As in Unity, reading material(s) swaps each shared material for a copy owned by this renderer, once.
         Material Own(int i) {
             var m = mats[i];
-            if (m != null && m.owner != this) { m = (Material)Instantiate(m); m.owner = this; mats[i] = m; }
+            if (m != null && m.owner != this) { m = Instantiate(m); m.owner = this; mats[i] = m; }
             return m;
         }
         public Material material { get => mats.Length > 0 ? Own(0) : null; set => sharedMaterial = value; }
